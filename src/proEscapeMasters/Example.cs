@@ -1,0 +1,10 @@
+using UnityEngine;
+namespace proEscapeMasters
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class Example
+    {
+    }
+}
