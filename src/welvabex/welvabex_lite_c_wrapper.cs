@@ -1,4 +1,3 @@
-using LyUtils;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
