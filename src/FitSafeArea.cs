@@ -23,7 +23,7 @@ public class FitSafeArea : MonoBehaviour
         welvabex.Rect safeInsets = welvabex.LyGames.getSafeInsets();
         // offsetMax moves the upper-right corner and offsetMin the lower-left. For example, a top
         // inset of 44 lowers offsetMax.y by 44.
-        _selfRect.offsetMax -= new Vector2(safeInsets.left,safeInsets.top);
-        _selfRect.offsetMin += new Vector2(safeInsets.right,safeInsets.bottom);
+        _selfRect.offsetMax -= new Vector2(safeInsets.right,safeInsets.top);
+        _selfRect.offsetMin += new Vector2(safeInsets.left,safeInsets.bottom);
     }
 }

@@ -38,7 +38,7 @@ namespace proEscapeMasters
         private delegate void EFSwitchEvent(bool bo);
         private event EFSwitchEvent m_EFSwitchEvent;
         /// <summary>
-        /// Starts as Stop. FixedUpdata drives the camera only while this is Playing.
+        /// Starts as Stop. FixedUpdata drives the camera only while this is Runing.
         /// </summary>
         private CustomsState curHandleType=CustomsState.Stop;
         #endregion
@@ -208,7 +208,7 @@ namespace proEscapeMasters
         /// </summary>
         public void FixedUpdata()
         {
-            if (curHandleType == CustomsState.Playing)
+            if (curHandleType == CustomsState.Runing)
             {
                 CaH.FixedUpdate();
             }

@@ -83,7 +83,7 @@ namespace proEscapeMasters{
                     obtainPage.SetActive(false);
                     if (currentMoney < 18)
                     {
-                        if (PlayerPrefs.GetInt("HongBao_indexByGame") <= hongBaoList.Count)
+                        if (PlayerPrefs.GetInt("HongBao_indexByGame") < hongBaoList.Count)
                         {
                             currentMoney += hongBaoList[PlayerPrefs.GetInt("HongBao_indexByGame")];
                             countTxt.text = hongBaoList[PlayerPrefs.GetInt("HongBao_indexByGame")].ToString();
