@@ -41,6 +41,8 @@ public class MainMono : MonoBehaviour
         // Caps the frame rate at 24 fps. Delays still count real seconds because they subtract
         // Time.deltaTime.
         Application.targetFrameRate = 24;
+        // Starts the SDK: the main-thread dispatcher and its native side.
+        welvabex.SdkLoader.init();
         // MainManager gets this component before Init, because the handlers capture it there.
         // EnterGame runs only after both managers are initialised.
         MainManager.Instance.SetComponent(this);
