@@ -61,7 +61,7 @@ namespace UnityEngine.UI
     public class Toggle : Selectable
     {
         public class ToggleEvent : UnityEvent<bool> { }
-        bool m_IsOn = true;
+        bool m_IsOn;
         public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
 
         /// <summary>Calls onValueChanged only when the value changes.</summary>
