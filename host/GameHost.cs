@@ -122,7 +122,7 @@ public static class GameHost
             ((Toggle)target).isOn = !((Toggle)target).isOn;
     }
 
-    static GameObject FindOnScreen(string path)
+    public static GameObject FindOnScreen(string path)
     {
         foreach (var go in EngineLoop.SceneObjects())
         {

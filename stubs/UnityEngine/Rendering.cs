@@ -164,7 +164,7 @@ namespace UnityEngine
                 for (int x = 0; x < width; x++)
                 {
                     int i = (y * width + x) * 4;
-                    builder.SetPixel(new Pixel(m_Pixels[i], m_Pixels[i + 1], m_Pixels[i + 2], m_Pixels[i + 3], false), x, height - 1 - y);
+                    builder.SetPixel(new Pixel(m_Pixels[i], m_Pixels[i + 1], m_Pixels[i + 2], m_Alpha ? m_Pixels[i + 3] : (byte)255, false), x, height - 1 - y);
                 }
             return builder.Save();
         }
