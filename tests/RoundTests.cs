@@ -75,13 +75,14 @@ public class RoundTests
             PlayerPrefs.SetInt("MyMoney", 7);
         });
         var car = GameObject.Find("Car1").transform;
+        Game.Do("key Q");
         Assert.True(Game.WaitFor(() => Game.Players()[0].GetStatic() == PlayerStatic.win, 5));
         Game.Wait(3);
         Assert.True(car.position.x > 3.5f);
         Assert.True(Game.WaitFor(() => Game.Shown("PanelWin(Clone)"), 4));
         Assert.Equal(13, car.position.x, 3);
         Assert.False(Game.Shown("PanelMain(Clone)"));
-        Assert.Equal(7, PlayerPrefs.GetInt("MyMoney"));
+        Assert.Equal(57, PlayerPrefs.GetInt("MyMoney"));
     }
 
     [Fact]

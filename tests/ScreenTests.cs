@@ -109,13 +109,12 @@ public class ScreenTests
             Resources.Register("ClothesSkin/Role_03_map", skin);
         });
         Game.Click("BtnCloth");
-        Game.Click("Center/GeZi3");
-        Assert.Equal(2, PlayerPrefs.GetInt("ClothesCur"));
         Game.Click("Getting");
         Assert.True(Game.WaitFor(() => Game.Shown("PanelGetting(Clone)"), 8));
         Assert.Equal(6, Saved("ClothesData").Split(',').Count(f => f == "0"));
         Game.Click("btnIKnow");
-        PlayerPrefs.SetInt("ClothesCur", 2);
+        Game.Click("Center/GeZi3");
+        Assert.Equal(2, PlayerPrefs.GetInt("ClothesCur"));
         Game.Click("PanelClothes(Clone)/BtnBack");
         var material = GameObject.Find("Leader").transform.Find("Juese/front2").GetComponent<SkinnedMeshRenderer>().material;
         Assert.Same(skin, material.GetTexture("_MainTex"));

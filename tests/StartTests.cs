@@ -87,6 +87,14 @@ public class StartTests
 
         Game.Start(() => PlayerPrefs.SetInt("CurLevel", 27));
         Assert.Equal(CommonHandle.m_colsCameraBg[0], Camera.main.backgroundColor);
+
+        Game.Start(() =>
+        {
+            PlayerPrefs.SetInt("CurLevel", 11);
+            new TestMap(11).Floor("Floor", Vector3.zero, new Vector3(8, 4, 1));
+        });
+        var side = GameObject.Find("Floor").transform.Find("Ground(T)").GetComponent<MeshRenderer>().material;
+        Assert.Equal(CommonHandle.m_colsThickness[2], side.GetColor("_Color"));
     }
 
     [Fact]

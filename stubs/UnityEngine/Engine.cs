@@ -246,7 +246,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key) && !s_LastKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !s_Keys.Contains(key) && s_LastKeys.Contains(key);
         public static bool GetMouseButton(int button) => s_Mouse[button];
         public static bool GetMouseButtonDown(int button) => s_Mouse[button] && !s_LastMouse[button];
         public static bool GetMouseButtonUp(int button) => !s_Mouse[button] && s_LastMouse[button];
@@ -295,7 +294,7 @@ namespace UnityEngine
 
         static void Set<T>(Dictionary<string, T> dict, string key, T value)
         {
-            DeleteKey(key);
+            Remove(key);
             dict[key] = value;
             Save();
         }
@@ -309,6 +308,12 @@ namespace UnityEngine
         public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
 
         public static void DeleteKey(string key)
+        {
+            Remove(key);
+            Save();
+        }
+
+        static void Remove(string key)
         {
             Data.Ints.Remove(key);
             Data.Floats.Remove(key);

@@ -6,7 +6,7 @@ using System;
 namespace UnityEngine
 {
     [Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezeAll = 7 }
 
     public class Rigidbody2D : Component
     {
@@ -14,10 +14,9 @@ namespace UnityEngine
         public RigidbodyConstraints2D constraints { get; set; } = RigidbodyConstraints2D.None;
         public bool simulated { get; set; } = true;
         public float gravityScale { get; set; } = 1;
-        public float mass { get; set; } = 1;
 
         /// <summary>A force applied over one step of 1/50 s, as Unity's fixed step.</summary>
-        public void AddForce(Vector2 force) => velocity += force / mass * 0.02f;
+        public void AddForce(Vector2 force) => velocity += force * 0.02f;
 
         internal void Simulate(float step)
         {
@@ -52,16 +51,13 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct RaycastHit2D
     {
         public Vector2 point;
         public Collider2D collider;
-        public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
@@ -82,7 +78,7 @@ namespace UnityEngine
                     if (Intersect(ray, go.transform.position, half, out float t) && t < best)
                     {
                         best = t;
-                        hit = new RaycastHit { point = ray.origin + ray.direction * t, distance = t, collider = box };
+                        hit = new RaycastHit { point = ray.origin + ray.direction * t, collider = box };
                     }
                 }
             }

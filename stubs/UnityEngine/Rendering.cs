@@ -52,7 +52,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => m_Values[name] = value;
         public Color GetColor(string name) => Get<Color>(name);
         public void SetFloat(string name, float value) => m_Values[name] = value;
-        public float GetFloat(string name) => Get<float>(name);
         public void SetVector(string name, Vector4 value) => m_Values[name] = value;
         public Vector4 GetVector(string name) => Get<Vector4>(name);
     }
@@ -68,7 +67,6 @@ namespace UnityEngine
     {
         Material m_Instance;
         public Material sharedMaterial { get; set; }
-        public bool enabled { get; set; } = true;
 
         /// <summary>This renderer's own copy of its material, made on first use.</summary>
         public Material material
@@ -91,8 +89,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public static class RenderSettings
@@ -219,7 +216,6 @@ namespace UnityEngine
         public string currentState { get; private set; }
         public void Play(string stateName) => currentState = stateName;
         public void SetInteger(string name, int value) => m_Ints[name] = value;
-        public int GetInteger(string name) => m_Ints.TryGetValue(name, out var v) ? v : 0;
     }
 
     public class AudioClip : Object { }

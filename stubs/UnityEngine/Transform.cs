@@ -44,8 +44,7 @@ namespace UnityEngine
             return new Vector3(v.x / m_LocalScale.x, v.y / m_LocalScale.y, v.z / m_LocalScale.z);
         }
 
-        public Transform parent { get => m_Parent; set => SetParent(value); }
-        public Transform root => m_Parent == null ? this : m_Parent.root;
+        public Transform parent => m_Parent;
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
 
