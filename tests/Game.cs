@@ -27,7 +27,6 @@ static class Game
         Environment.SetEnvironmentVariable("WELVABEX_ADS", null);
         Environment.SetEnvironmentVariable("WELVABEX_SAFE_INSETS", null);
         setUp?.Invoke();
-        if (Environment.GetEnvironmentVariable("GAME_TEST_LOG") is string f) Console.SetOut(new StreamWriter(f, true) { AutoFlush = true });
         GameHost.SetUpScene();
         EngineLoop.RunFrame();
     }
