@@ -61,10 +61,13 @@ public class RuleTests
     [Fact]
     public void SoundsShareThreeChannelsAndOneLoopAndHonourTheSwitch()
     {
-        var clips = new AudioClip[33];
+        var clips = new AudioClip[18];
         Game.Start(() =>
         {
-            foreach (var i in new[] { 2, 6, 9, 17 }) Resources.Register("Audio/" + new[] { "", "", "button", "", "", "", "dig", "", "", "eat", "", "", "", "", "", "", "", "swim" }[i], clips[i] = new AudioClip());
+            Resources.Register("Audio/button", clips[2] = new AudioClip());
+            Resources.Register("Audio/dig", clips[6] = new AudioClip());
+            Resources.Register("Audio/eat", clips[9] = new AudioClip());
+            Resources.Register("Audio/swim", clips[17] = new AudioClip());
         });
         MainManager.Instance.PlayAudio(2);
         MainManager.Instance.PlayAudio(6);
