@@ -234,7 +234,7 @@ namespace proEscapeMasters
         public GameObject ResourcesLoad(string str)
         {
             Vector3 pos = Vector3.zero;
-            Quaternion rot = new Quaternion(0,0,0,0);
+            Quaternion rot = Quaternion.identity;
             Transform par = null;
             return __ResourcesLoad(str, pos, rot, par);
         }

@@ -59,7 +59,7 @@ namespace proEscapeMasters
 
 			// The shop backdrop is placed at x=100 and the camera moves there; __OnBack destroys
 			// it again.
-			m_goStop = MainManager.Instance.ResourcesLoad ("PanelBg/Shop", new Vector3 (100,0,0), new Quaternion (0,0,0,0), null);
+			m_goStop = MainManager.Instance.ResourcesLoad ("PanelBg/Shop", new Vector3 (100,0,0), Quaternion.identity, null);
 			MainManager.Instance.SetMandatoryCamera (new Vector3 (100, 0, -7.88f));
 			__CountShop ();
             __SaleCount();

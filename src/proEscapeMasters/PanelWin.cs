@@ -56,7 +56,7 @@ namespace proEscapeMasters
             // _RemoveAtAll.
             m_objlight.SetActive(false);
             //新加一个人物事件
-            m_goWin = MainManager.Instance.ResourcesLoad("PanelBg/Win", new Vector3(100, 0, 0), new Quaternion(0, 0, 0, 0), null);
+            m_goWin = MainManager.Instance.ResourcesLoad("PanelBg/Win", new Vector3(100, 0, 0), Quaternion.identity, null);
             //固定摄像机位置
             MainManager.Instance.SetMandatoryCamera(new Vector3(100, -1.2f, -16));
             // The base win reward is paid on init, so reopening the panel pays it again.

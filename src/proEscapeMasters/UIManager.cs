@@ -179,7 +179,7 @@ namespace proEscapeMasters {
             if (load != null) {
                 // The panel is first instantiated under the canvas root and then moved to its
                 // layer child. A level other than Normal or Tips leaves it at the root.
-                panel = GameObject.Instantiate(load, Vector3.zero, new Quaternion(), Com.m_tranCanvas) as GameObject;
+                panel = GameObject.Instantiate(load, Vector3.zero, Quaternion.identity, Com.m_tranCanvas) as GameObject;
                 switch (level) {
                     case panelLevel.Normal:
                         panel.transform.SetParent(Com.m_tranCanvas.Find("Normal"));
@@ -198,7 +198,7 @@ namespace proEscapeMasters {
         }
 
         private  GameObject __CreateObj(string str, Transform panel) {
-          return  GameObject.Instantiate(Resources.Load(str),Vector3.zero, new Quaternion(), panel) as GameObject;
+          return  GameObject.Instantiate(Resources.Load(str),Vector3.zero, Quaternion.identity, panel) as GameObject;
         }
 
         /// <summary>
