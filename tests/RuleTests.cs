@@ -129,6 +129,32 @@ public class RuleTests
         Assert.Equal(-1, ranOn);
         EngineLoop.RunFrame();
         Assert.Equal(Environment.CurrentManagedThreadId, ranOn);
+
+        // Work that fails does not stop the work posted after it.
+        poster = new Thread(() =>
+        {
+            welvabex.LyThread.post(() => throw new InvalidOperationException("posted work failed"));
+            welvabex.LyThread.post(() => ranOn = 0);
+        });
+        poster.Start();
+        poster.Join();
+        EngineLoop.RunFrame();
+        Assert.Equal(0, ranOn);
+    }
+
+    [Fact]
+    public void DelayedCallsThatCancelOrClearOthersLoseNoneAndThrowNothing()
+    {
+        Game.Start();
+        int ran = 0;
+        strDelay late = MainManager.Instance.DelayCall(5, () => ran += 100);
+        MainManager.Instance.DelayCall(0.1f, () => MainManager.Instance.RemoveAllDelay(late));
+        MainManager.Instance.DelayCall(0.5f, () => ran++);
+        MainManager.Instance.DelayCall(0.7f, () => MainManager.Instance.RemoveAllDelay());
+        MainManager.Instance.DelayCall(2, () => ran += 10);
+        string log = Game.Output(() => Game.Wait(3));
+        Assert.Equal(1, ran);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]

@@ -12,7 +12,7 @@ namespace proEscapeMasters
 public class DelayHandle
 {
     private List<strDelay> m_list;
-    private List<int> m_listDelete;//需颖要移除的
+    private List<strDelay> m_listDelete;//需颖要移除的
     #region 对外函数
     public DelayHandle()
     {
@@ -40,8 +40,8 @@ public class DelayHandle
     }
     private void __Update()
     {
-        // Fired entries are collected by index and removed after the loop, so the loop's indexes
-        // stay valid while it runs.
+        // Fired entries are collected and removed by reference after the loop, so a callback
+        // that cancels other delays or clears the list cannot make them remove the wrong entry.
         for (int i = 0; i < m_list.Count; i++)
         {
             if (m_list[i] != null)
@@ -52,24 +52,22 @@ public class DelayHandle
                 {
                     if (m_list[i].callback != null)
                     {
-                        m_list[i].callback();//执行
-                        m_list[i]=null;
+                        strDelay fired = m_list[i];
                         if (m_listDelete == null)
                         {
-                            m_listDelete = new List<int>();
+                            m_listDelete = new List<strDelay>();
                         }
-                        m_listDelete.Add(i);
+                        m_listDelete.Add(fired);
+                        fired.callback();//执行
                     }
                 }
             }
         }
         if (m_listDelete != null)
         {
-            // Removes from the highest index down. If entries 1 and 3 fire, 3 is removed first, so
-            // 1 still points at the right item.
             for (int i = m_listDelete.Count - 1; i >= 0; i--)
             {
-                m_list.RemoveAt(m_listDelete[i]);
+                m_list.Remove(m_listDelete[i]);
                 if (i == 0)
                 {
                     m_listDelete = null;
@@ -83,7 +81,7 @@ public class DelayHandle
     private void __RemoveAtAll()
     {
         m_list = new List<strDelay>();
-        m_listDelete = new List<int>();
+        m_listDelete = new List<strDelay>();
     }
     private strDelay __DelayCall(float time, System.Action callback)
     {

@@ -77,7 +77,15 @@ namespace welvabex
                     queueMutex.ReleaseMutex();
                     foreach (var r in tmpQueue)
                     {
-                        r();
+                        // 单个任务出错不影响其余任务和分发协程
+                        try
+                        {
+                            r();
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.Log(e);
+                        }
                     }
                 }
             }
