@@ -233,20 +233,28 @@ public class HazardTests
     [Fact]
     public void GuardAndCharacterFightUntilOneFalls()
     {
-        Game.Start(() =>
-        {
-            var map = Walk(-4, 0, 4);
-            map.Add("Police/P1", new Vector3(-1, 0, 0));
-            map.Add("Police/P1/js_Skin", Vector3.zero, typeof(Animator));
-            map.Add("Police/P1/Canvas/Text", Vector3.zero, typeof(UnityEngine.UI.Text));
-            map.Add("Police/P1/Canvas/Slider", Vector3.zero, typeof(UnityEngine.UI.Slider));
-        });
+        Game.Start(() => Guard(Walk(-4, 0, 4)));
         Assert.True(Game.WaitFor(() => Game.Players()[0].GetStatic() == PlayerStatic.fighing, 3));
         Game.Wait(0.6f);
         Assert.Equal(60, Camera.main.fieldOfView, 0);
         Game.Wait(3.4f);
         Assert.Equal(PlayerStatic.die, Game.Players()[0].GetStatic());
         Assert.Equal(20f, GameObject.Find("P1").transform.Find("Canvas/Slider").GetComponent<UnityEngine.UI.Slider>().value);
+
+        // The sleeper falls first; the leader then finishes the guard while it cannot swing.
+        Game.Start(() => Guard(Walk(-4, 0, 4)).Character("Sleeper", new Vector3(-2.8f, 0, 0)));
+        Assert.True(Game.WaitFor(() => Game.Player("Sleeper").GetStatic() == PlayerStatic.die, 5));
+        Game.Wait(2.5f);
+        Assert.Equal("siwang", GameObject.Find("P1").transform.Find("js_Skin").GetComponent<Animator>().currentState);
+    }
+
+    static TestMap Guard(TestMap map)
+    {
+        map.Add("Police/P1", new Vector3(-1, 0, 0));
+        map.Add("Police/P1/js_Skin", Vector3.zero, typeof(Animator));
+        map.Add("Police/P1/Canvas/Text", Vector3.zero, typeof(UnityEngine.UI.Text));
+        map.Add("Police/P1/Canvas/Slider", Vector3.zero, typeof(UnityEngine.UI.Slider));
+        return map;
     }
 
     // Water, fans and flappers react to trigger messages and the laser to a 2D ray, which the
@@ -304,15 +312,14 @@ public class HazardTests
         {
             var map = Walk(-4, 0, 4);
             var laser = map.Add("Laser/L1", new Vector3(10, 0, 0), typeof(SaveLaser)).GetComponent<SaveLaser>();
-            laser.minAngle = 10;
-            laser.maxAngle = 80;
+            laser.minAngle = -30;
+            laser.maxAngle = 30;
             laser.speed = 5;
             map.Add("Laser/L1/StartPos/Line/EndPos", new Vector3(1, 0, 0));
         });
-        var start = GameObject.Find("StartPos").transform;
-        float angle = start.rotation.eulerAngles.z;
-        Game.Wait(0.2f);
-        Assert.True(start.rotation.eulerAngles.z > angle + 5);
+        Game.Wait(0.85f);
+        // Up to 30 degrees and back below 0, read as 331..359.
+        Assert.InRange(GameObject.Find("StartPos").transform.rotation.eulerAngles.z, 331f, 359f);
         MainManager.Instance.AttackPlayer(Leader, 100);
         Assert.Equal(PlayerStatic.die, Game.Players().Last().GetStatic());
     }

@@ -118,9 +118,13 @@ namespace proEscapeMasters
 
         private void __MoveAngle()
         {
-            // eulerAngles.z is normalised to 0..360, so limits outside that range, such as
-            // negative angles, will trip the bounce on every frame.
+            // eulerAngles.z is normalised to 0..360, so it is read back within 180 degrees of the
+            // middle of the swing; limits such as a negative minAngle then compare correctly.
             Vector3 _angle = m_tranStartPos.rotation.eulerAngles;
+            if (_angle.z > (m_data.minAngle + m_data.maxAngle) / 2f + 180f)
+            {
+                _angle.z -= 360f;
+            }
             _angle.z += AngleOffset;
             m_tranStartPos.rotation = Quaternion.Euler(_angle);
             // When it overshoots, the angle is clamped to the limit and the direction is reversed.

@@ -152,14 +152,15 @@ namespace proEscapeMasters
             {
                 // After a landed punch the player is locked into the fight at once, but the guard
                 // only returns to fighting one second later, giving the player time before the
-                // next swing.
+                // next swing, and only if it is still waiting on that player by then.
                 if (!IsCanAttack)//Is can attack?;
                 {
                     m_PlayTarget = play;
                     m_PlayTarget.FighingSwitch(true, this);
                     MainManager.Instance.DelayCall(1, () =>
                     {
-                        __SetStatic(PoliceState.fighing);
+                        if (__GetStatic() == PoliceState.wait && m_PlayTarget == play)
+                            __SetStatic(PoliceState.fighing);
                     });
                     return;
                 }
