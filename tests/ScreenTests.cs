@@ -35,6 +35,9 @@ public class ScreenTests
         Assert.Equal(2, PlayerPrefs.GetInt("CurLevel"));
         Assert.InRange(PlayerPrefs.GetInt("MyMap"), 1, 100);
         Assert.Equal("第2关", Game.Text("LevelTxt"));
+        // The closed menu no longer listens for gold and key changes; only the new one does.
+        Assert.Single(Game.Field<System.Collections.IDictionary>(UIManager.Instance, "m_dicMoneyChange"));
+        Assert.Single(Game.Field<System.Collections.IDictionary>(UIManager.Instance, "m_dicKeyChange"));
     }
 
     [Fact]
@@ -96,12 +99,23 @@ public class ScreenTests
         Game.Click("PanelCars(Clone)/BtnBack");
         Assert.False(Game.Shown("PanelCars(Clone)"));
         Assert.NotNull(GameObject.Find("Car" + (PlayerPrefs.GetInt("CarsCur") + 1) + "(Clone)"));
+
+        // The last locked car is won at once, with no draw.
+        Game.Start(() => PlayerPrefs.SetString("CarsData", "1,1,1,1,1,1,1,1,0"));
+        Game.Click("BtnCars");
+        Game.Click("Getting");
+        Assert.DoesNotContain("0", Saved("CarsData").Split(','));
     }
 
     [Fact]
     public void ClothesScreenSelectsOwnedOutfitUnlocksOneAndReskins()
     {
         var skin = new Texture2D(2, 2);
+        Game.Start(() => PlayerPrefs.SetString("ClothesData", "1,1,1,1,1,1,1,1,0"));
+        Game.Click("BtnCloth");
+        Game.Click("Getting");
+        Assert.DoesNotContain("0", Saved("ClothesData").Split(','));
+
         Game.Start(() =>
         {
             PlayerPrefs.SetString("ClothesData", "1,0,2,0,0,0,0,0,0");
@@ -141,6 +155,8 @@ public class ScreenTests
         Assert.False(gold.interactable);
         gold.onClick.Invoke();
         Assert.Equal(1000, UIManager.Instance.GetGold());
+        UIManager.Instance.IncomeExpensesMoney(4000);
+        Assert.False(gold.interactable);
 
         Game.Click("PanelShop(Clone)/BtnBack");
         Assert.Equal(16, PlayerPrefs.GetInt("CurLevel"));

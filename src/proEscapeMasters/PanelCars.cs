@@ -287,12 +287,11 @@ namespace proEscapeMasters
 
         /// <summary>
         /// Recursive draw animation through DelayCall: ci counts down, each step lights a random
-        /// locked slot, the step reaching 0 lights the winner, and the call with ci below 0
-        /// finalizes.
+        /// locked slot, the step reaching 0 lights the winner, and the call with ci 0 finalizes.
         /// </summary>
         void __Flicker( int ci , List<int> needNew )
         {
-            if ( ci >= 0 )
+            if ( ci > 0 )
             {
                 // Delay grows as ci falls, so the flashing slows: first call ci 20 -> 19 gives 2 *
                 // 0.02 = 0.04 s, the winner step ci 1 -> 0 gives 21 * 0.02 = 0.42 s.

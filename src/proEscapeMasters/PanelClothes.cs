@@ -265,11 +265,11 @@ namespace proEscapeMasters
 
         /// <summary>
         /// Countdown animation: the delay per step is (21 - ci) * 0.02 s after decrement, 0.04 s up
-        /// to 0.42 s for the winning step, then finalize when ci drops below 0.
+        /// to 0.42 s for the winning step, then finalize when called with ci 0.
         /// </summary>
         void __Flicker( int ci , List<int> needNew )
         {
-            if ( ci >= 0 )
+            if ( ci > 0 )
             {
                 var time = (21 - ( --ci)) * 0.02f;
 

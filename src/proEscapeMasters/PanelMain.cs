@@ -612,6 +612,8 @@ namespace proEscapeMasters
         protected override void _RemoveAtAll()
         {
             MainManager.Instance.UnregisterUpdate(__Update);
+            UIManager.Instance.UnregisterKeyChange(__CoundKey);
+            UIManager.Instance.UnregisterMoneyChange(__CountMoney);
         }
         #endregion
     }

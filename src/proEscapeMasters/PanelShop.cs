@@ -142,6 +142,7 @@ namespace proEscapeMasters
 		private void __OnGold(ShopGrid data){
 			// The purchase proceeds only if IncomeExpensesMoney reports the deduction succeeded.
 			if (data != null && UIManager.Instance.IncomeExpensesMoney (-data.Gold)) {
+				data.isBuy = true;
 				data.btnGold.interactable = false;
                 __BuySave(data.index);
             }
@@ -150,9 +151,8 @@ namespace proEscapeMasters
 		private void __CheckIsEnough(){
 			int totalMoney = UIManager.Instance.GetGold ();
 			for (int i = 0; i < m_listData.Count; i++) {
-				// Re-evaluated on every money change, which also re-enables a coin button that was
-				// disabled after a purchase.
-				m_listData [i].btnGold.interactable = m_listData [i].Gold <= totalMoney;
+				// Re-evaluated on every money change; a coin button stays disabled after its purchase.
+				m_listData [i].btnGold.interactable = m_listData [i].Gold <= totalMoney && !m_listData [i].isBuy;
 			}	
 		}
 
@@ -318,5 +318,6 @@ namespace proEscapeMasters
 		public Text txtGold;//消耗货币数量
 		public Button btnFree;//看广告免费购买
 		public RawImage rawImage;//货品图片
+		public bool isBuy;//已用金币购买
 	}
 }
