@@ -283,10 +283,14 @@ namespace proEscapeMasters
             m_matBursh.SetVector("_UV", pixelUV);
             m_matBursh.SetFloat("_SizeX", scale.x);
             m_matBursh.SetFloat("_SizeY", scale.y);
-            // The texture is blitted onto itself, so the brush shader's erase builds up across
-            // strokes.
-            Graphics.Blit(m_renderTex, m_renderTex, m_matBursh);
-            Graphics.Blit(m_renderTexOffset, m_renderTexOffset, m_matBursh);
+            // Each texture is blitted through a temporary one and copied back, so the brush
+            // shader's erase builds up across strokes without reading and writing one target.
+            RenderTexture _temp = RenderTexture.GetTemporary(512, 512, 24);
+            Graphics.Blit(m_renderTex, _temp, m_matBursh);
+            Graphics.Blit(_temp, m_renderTex);
+            Graphics.Blit(m_renderTexOffset, _temp, m_matBursh);
+            Graphics.Blit(_temp, m_renderTexOffset);
+            RenderTexture.ReleaseTemporary(_temp);
         }
 
         private void __DestroyAllCol()
@@ -314,11 +318,10 @@ namespace proEscapeMasters
             m_mashFilter1 = null;
             m_mashFilter2 = null;
             m_mashBursh = null;
-            // RenderTexture.Release is used here, not RenderTexture.ReleaseTemporary, even though
-            // both textures came from GetTemporary.
-            m_renderTex.Release();
+            // Both textures came from GetTemporary, so they go back to the pool.
+            RenderTexture.ReleaseTemporary(m_renderTex);
             m_renderTex = null;
-            m_renderTexOffset.Release();
+            RenderTexture.ReleaseTemporary(m_renderTexOffset);
             m_renderTexOffset = null;
             __DestroyAllCol();
             m_listPoint = null;

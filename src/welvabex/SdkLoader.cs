@@ -7,6 +7,8 @@ namespace welvabex
     public class SdkLoader
     {
         private delegate void RequestAppThreadFunc();
+        // 原生层保存的回调，需一直引用以免被回收
+        private static RequestAppThreadFunc requestAppThreadFunc = CRequestAppThreadFunc;
 
         [DllImport(LyUtils.WELVABEX_LIB)]
         private static extern void Welvabex_SdkLoader_init();
@@ -26,7 +28,7 @@ namespace welvabex
         
         public static void init() {
             LyThread.init();
-            Welvabex_SdkLoader_setRequestAppThreadFunc(CRequestAppThreadFunc);
+            Welvabex_SdkLoader_setRequestAppThreadFunc(requestAppThreadFunc);
             Welvabex_SdkLoader_init();
             LyCrash.init();
         }

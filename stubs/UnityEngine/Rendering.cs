@@ -186,7 +186,7 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) : base(width, height) { }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
-        public void Release() { }
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public static class Graphics
