@@ -60,6 +60,7 @@ namespace proEscapeMasters
             CurIndex2 = -1;
             CurIndex3 = -1;
             CurBgIndex = -1;
+            CurIndexLoop = -1;
         }
         void __PlayBGIndex(int index)
         {

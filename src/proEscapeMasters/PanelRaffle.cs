@@ -129,12 +129,12 @@ namespace proEscapeMasters
 
 		private void __OnBaoClick(Button btn){
 			if (btn != null && m_listBao != null && m_listBao.Count > 0) {
-				// The button is disabled before the key check, so a chest clicked with no keys
-				// left stays disabled and cannot be retried.
-				btn.enabled = false;
+				// The button is disabled only once a key is spent, so a chest clicked with no keys
+				// left can be opened after a refill.
 				int index = -1;
 				index = m_listBao.IndexOf (btn);
 				if (index != -1 && __UsedKey ()) {
+					btn.enabled = false;
 					m_listAnim [index].Play ("Open");
 					// Delays are timed against the "Open" animation: the effect appears at 1.6 s
 					// and the reward is revealed at 2.2 s.
