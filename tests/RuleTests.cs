@@ -97,22 +97,22 @@ public class RuleTests
         });
         ((Texture2D)Game.Field<Texture>(Com, "m_texOrigin")).SetPixel(5, 7, Color.red);
         Graphics.Blit(Com.m_texOrigin, Com.m_renGet);
-        var saved = (Texture2D)MainManager.Instance.SavePictrue(40);
+        var saved = (Texture2D)MainManager.Instance.SavePicture(40);
         Assert.Equal(Color.red, saved.GetPixel(5, 7));
         byte[] bytes = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "House40.jpg"));
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, bytes[..4]);
 
         var raw = new GameObject("Raw").AddComponent<RawImage>();
-        MainManager.Instance.GetPictrue(3, raw);
+        MainManager.Instance.GetPicture(3, raw);
         Assert.Same(house, raw.texture);
-        MainManager.Instance.GetPictrue(40, raw);
+        MainManager.Instance.GetPicture(40, raw);
         EngineLoop.RunFrame();
         Assert.Equal(Color.red, ((Texture2D)raw.texture).GetPixel(5, 7));
-        MainManager.Instance.GetWinPictrue(raw);
+        MainManager.Instance.GetWinPicture(raw);
         EngineLoop.RunFrame();
         Assert.Same(fallback, raw.texture);
-        MainManager.Instance.SaveWinPictrue();
-        MainManager.Instance.GetWinPictrue(raw);
+        MainManager.Instance.SaveWinPicture();
+        MainManager.Instance.GetWinPicture(raw);
         EngineLoop.RunFrame();
         Assert.Equal(512, raw.texture.width);
     }

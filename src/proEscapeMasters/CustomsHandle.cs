@@ -223,9 +223,9 @@ namespace proEscapeMasters
         /// <summary>
         /// 失败
         /// </summary>
-        public void ToFalied()
+        public void ToFailed()
         {
-            __ToFalied();
+            __ToFailed();
         }
 
         /// <summary>
@@ -283,9 +283,9 @@ namespace proEscapeMasters
             SLH.EnterBomb(play);
         }
 
-        public void SetScoendPlayer(SinglePlayerHandle play)
+        public void SetSecondPlayer(SinglePlayerHandle play)
         {
-            SLH.SetScoendPlayer(play);
+            SLH.SetSecondPlayer(play);
         }
         #endregion
 
@@ -515,7 +515,7 @@ namespace proEscapeMasters
         }
 
 
-        private void __ToFalied()
+        private void __ToFailed()
         {
             // The one-second delay lets the failure play out before the fail panel replaces the
             // main panel.

@@ -49,7 +49,7 @@ namespace proEscapeMasters
             m_scaleData = new ScaleData();
             // Fixed sizes handed to every floor handler; the floor code gives them their meaning.
             m_scaleData.CubeSize = 6f;
-            m_scaleData.BurshSize = 3.3f;
+            m_scaleData.BrushSize = 3.3f;
             m_scaleData.Circle1Range1 = 0.15f;
             m_scaleData.Circle1Range2 = 0.165f;
             m_scaleData.ColliderSize = 0.012f;

@@ -107,10 +107,10 @@ namespace proEscapeMasters
             AngleOffset = m_data.speed;
             __SetAngle(m_data.minAngle);
             MainManager.Instance.GroundBrush(__GetPos(), false);
-            MainManager.Instance.RegisterUpdate(__Undate);
+            MainManager.Instance.RegisterUpdate(__Update);
         }
 
-        private void __Undate()
+        private void __Update()
         {
             __MoveAngle();
             __CountHit();
@@ -175,9 +175,9 @@ namespace proEscapeMasters
         private void __RemoveAtAll()
         {
             MainManager.Instance.DestroyObj(m_tran.gameObject);
-            // The update must be unregistered, otherwise __Undate keeps running on a destroyed
+            // The update must be unregistered, otherwise __Update keeps running on a destroyed
             // transform.
-            MainManager.Instance.UnregisterUpdate(__Undate);
+            MainManager.Instance.UnregisterUpdate(__Update);
         }
 
     }

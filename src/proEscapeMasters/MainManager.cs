@@ -38,7 +38,7 @@ namespace proEscapeMasters
         private delegate void EFSwitchEvent(bool bo);
         private event EFSwitchEvent m_EFSwitchEvent;
         /// <summary>
-        /// Starts as Stop. FixedUpdata drives the camera only while this is Runing.
+        /// Starts as Stop. FixedUpdate drives the camera only while this is Runing.
         /// </summary>
         private CustomsState curHandleType=CustomsState.Stop;
         #endregion
@@ -206,7 +206,7 @@ namespace proEscapeMasters
         /// Called from MainMono.FixedUpdate, so the camera step runs at the physics rate, not the
         /// frame rate.
         /// </summary>
-        public void FixedUpdata()
+        public void FixedUpdate()
         {
             if (curHandleType == CustomsState.Runing)
             {
@@ -253,25 +253,25 @@ namespace proEscapeMasters
         }
         #endregion
         #region 图片事件处理
-        public Texture SavePictrue(int index)
+        public Texture SavePicture(int index)
         {
-            return PH.SavePictrue(index);
+            return PH.SavePicture(index);
         }
-        public Texture SaveWinPictrue()
+        public Texture SaveWinPicture()
         {
-            return PH.SaveWinPictrue();
+            return PH.SaveWinPicture();
         }
         /// <summary>
         /// The texture is filled in asynchronously by a coroutine on Com, so raw may change frames
         /// later.
         /// </summary>
-        public void GetPictrue(int index,RawImage raw)
+        public void GetPicture(int index,RawImage raw)
         {
-            Com.ReadPictrue(index,raw);
+            Com.ReadPicture(index,raw);
         }
-        public void GetWinPictrue(RawImage raw)
+        public void GetWinPicture(RawImage raw)
         {
-            Com.ReadWinPictrue(raw);
+            Com.ReadWinPicture(raw);
         }
         #endregion
 
@@ -462,9 +462,9 @@ namespace proEscapeMasters
         {
             CH.ToWin(now);
         }
-        public void ToFalied()
+        public void ToFailed()
         {
-            CH.ToFalied();
+            CH.ToFailed();
         }
 
         #region 保存复活时间
@@ -541,9 +541,9 @@ namespace proEscapeMasters
             CH.EnterBomb(play);
         }
 
-        public void SetScoendPlayer(SinglePlayerHandle play)
+        public void SetSecondPlayer(SinglePlayerHandle play)
         {
-            CH.SetScoendPlayer(play);
+            CH.SetSecondPlayer(play);
         }
         #endregion
 

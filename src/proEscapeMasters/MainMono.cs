@@ -27,13 +27,13 @@ public class MainMono : MonoBehaviour
     public AudioSource m_auFront3;
     public AudioSource m_auFrontLoop;//循环
     public Color[] defaultHouseBgColor;//摄影机颜色
-    public void ReadPictrue(int index,RawImage raw)
+    public void ReadPicture(int index,RawImage raw)
     {
-        __ReadPictrue(index,raw);
+        __ReadPicture(index,raw);
     }
-    public void ReadWinPictrue(RawImage raw)
+    public void ReadWinPicture(RawImage raw)
     {
-        __ReadWinPictrue(raw);
+        __ReadWinPicture(raw);
     }
     #region 系统函数段
     void Start()
@@ -57,7 +57,7 @@ public class MainMono : MonoBehaviour
 
     void FixedUpdate()
     {
-        MainManager.Instance.FixedUpdata();
+        MainManager.Instance.FixedUpdate();
     }
     void Update()
     {
@@ -102,7 +102,7 @@ public class MainMono : MonoBehaviour
         }
     }
     #endregion
-    private void __ReadPictrue(int index,RawImage raw)
+    private void __ReadPicture(int index,RawImage raw)
     {
         if (!__GetHouseDefault(index, raw))
         {
@@ -132,9 +132,9 @@ public class MainMono : MonoBehaviour
         }
         return false;
     }
-    private void __ReadWinPictrue(RawImage raw)
+    private void __ReadWinPicture(RawImage raw)
     {
-        // The file written by PictureHandle.__SaveWinPictrue.
+        // The file written by PictureHandle.__SaveWinPicture.
         string filepath = "file:///" + Application.persistentDataPath + "/Win.jpg";
         StartCoroutine(LoadImage(filepath, raw));
     }

@@ -91,16 +91,16 @@ namespace proEscapeMasters
             // Owned data must be read before the saved selection is restored, because locked slots
             // are made non-interactable here.
             __CheckCarsData();
-            __CheckCarsesCur();
+            __CheckCarsCur();
             __SwitchAllBox( false );
-            __GlodChange( UIManager.Instance.GetStrGold() );
+            __GoldChange( UIManager.Instance.GetStrGold() );
 
             // The button only reflects ad readiness at init time; it is not rechecked until a draw
             // ends and re-enables it.
             m_btnGetting.interactable = LyAds.isAdReady( Singleton<Const>.Instance.AdList[ 9 ] );
         }
 
-        void __GlodChange( string gold )
+        void __GoldChange( string gold )
         {
             m_txtGold.text = gold;
         }
@@ -163,7 +163,7 @@ namespace proEscapeMasters
             m_btnBack.onClick.AddListener( __OnBack );
             m_btnGetting.onClick.AddListener( __GetAdvertising );
 
-            UIManager.Instance.RegisterMoneyChange( __GlodChange );
+            UIManager.Instance.RegisterMoneyChange( __GoldChange );
         }
 
         void __HideBtn()
@@ -180,7 +180,7 @@ namespace proEscapeMasters
 
         protected override void _RemoveAtAll()
         {
-            UIManager.Instance.UnregisterMoneyChange( __GlodChange );
+            UIManager.Instance.UnregisterMoneyChange( __GoldChange );
         }
         protected override void _OnDestroy()
         {
@@ -196,7 +196,7 @@ namespace proEscapeMasters
                 m_curIndex = index;
             }
         }
-        void __CheckCarsesCur()
+        void __CheckCarsCur()
         {
             // GetInt returns 0 when no key exists, which selects the always-owned first slot.
             m_curIndex = PlayerPrefs.GetInt( "CarsCur" );
@@ -312,7 +312,7 @@ namespace proEscapeMasters
                     // Excludes the currently lit slot so two consecutive steps never light the
                     // same one; this needs at least two candidates, which __OnGetting guarantees
                     // for this path.
-                    m_intCurBox = myCullCurRamdow( needNew , m_intCurBox );
+                    m_intCurBox = myCullCurRandom( needNew , m_intCurBox );
 
                     m_listGeZiBox[ m_intCurBox ].isOn = true;
 
@@ -354,7 +354,7 @@ namespace proEscapeMasters
 
         }
 
-        int myCullCurRamdow( List<int> needNew , int cur )
+        int myCullCurRandom( List<int> needNew , int cur )
         {
             var arr = new List<int>( needNew.ToArray() );
             if ( cur != -1 )

@@ -82,14 +82,14 @@ namespace proEscapeMasters
 
             __SwitchAllBox( false );
 
-            __GlodChange( UIManager.Instance.GetStrGold() );
+            __GoldChange( UIManager.Instance.GetStrGold() );
 
             m_btnGetting.interactable = LyAds.isAdReady( Singleton<Const>.Instance.AdList[ 9 ] );
 
 
         }
 
-        void __GlodChange( string gold )
+        void __GoldChange( string gold )
         {
             m_txtGold.text = gold;
         }
@@ -179,7 +179,7 @@ namespace proEscapeMasters
 
         protected override void _RemoveAtAll()
         {
-            UIManager.Instance.UnregisterMoneyChange( __GlodChange );
+            UIManager.Instance.UnregisterMoneyChange( __GoldChange );
         }
         protected override void _OnDestroy()
         {
@@ -190,7 +190,7 @@ namespace proEscapeMasters
             m_btnBack.onClick.AddListener( __OnBack );
             m_btnGetting.onClick.AddListener( __GetAdvertising );
 
-            UIManager.Instance.RegisterMoneyChange( __GlodChange );
+            UIManager.Instance.RegisterMoneyChange( __GoldChange );
         }
 
         void __SetCurSelect( int index )
@@ -286,7 +286,7 @@ namespace proEscapeMasters
                 {
                     var ran = UnityEngine.Random.Range( 0 , needNew.Count );
                     // Never repeats the lit slot on consecutive steps.
-                    m_intCurBox = myCullCurRamdow( needNew , m_intCurBox );
+                    m_intCurBox = myCullCurRandom( needNew , m_intCurBox );
 
                     m_listGeZiBox[ m_intCurBox ].isOn = true;
 
@@ -323,7 +323,7 @@ namespace proEscapeMasters
             if ( panel != null )
                 panel.SetRaw( str );
         }
-        int myCullCurRamdow( List<int> needNew , int cur )
+        int myCullCurRandom( List<int> needNew , int cur )
         {
             var arr = new List<int>( needNew.ToArray() );
             if ( cur != -1 )

@@ -32,7 +32,7 @@ namespace proEscapeMasters
             m_btnResurgence = m_myTran.Find( "BtnResurgence" ).GetComponent<Button>();
             m_btnRestart = m_myTran.Find( "Restart" ).GetComponent<Button>();
 
-            __GlodChange( UIManager.Instance.GetStrGold() );
+            __GoldChange( UIManager.Instance.GetStrGold() );
             MainManager.Instance.PlayAudio( 16 , false );
 
 
@@ -44,7 +44,7 @@ namespace proEscapeMasters
 
         }
 
-        void __GlodChange( string gold )
+        void __GoldChange( string gold )
         {
             m_txtGold.text = gold;
         }
@@ -55,7 +55,7 @@ namespace proEscapeMasters
             m_btnResurgence.onClick.AddListener( __OnResurgence );
             m_btnRestart.onClick.AddListener( __OnRestart );
 
-            UIManager.Instance.RegisterMoneyChange( __GlodChange );
+            UIManager.Instance.RegisterMoneyChange( __GoldChange );
         }
 
 
@@ -100,7 +100,7 @@ namespace proEscapeMasters
 
         protected override void _RemoveAtAll()
         {
-            UIManager.Instance.UnregisterMoneyChange( __GlodChange );
+            UIManager.Instance.UnregisterMoneyChange( __GoldChange );
         }
         protected override void _OnDestroy()
         {

@@ -155,7 +155,7 @@ namespace proEscapeMasters
             }
             // Fills in the key, gold, and level display at init, because the change callbacks only
             // fire on later changes.
-            __CoundKey(UIManager.Instance.GetKey());
+            __CountKey(UIManager.Instance.GetKey());
             __CountMoney(UIManager.Instance.GetStrGold());
             __CountLevel();
             _CheckIsOpenHB();
@@ -169,7 +169,7 @@ namespace proEscapeMasters
             m_btnCars.onClick.AddListener(__GoCars);
             m_btnCloth.onClick.AddListener(__GoCloth);
 
-            UIManager.Instance.RegisterKeyChange(__CoundKey);
+            UIManager.Instance.RegisterKeyChange(__CountKey);
             UIManager.Instance.RegisterMoneyChange(__CountMoney);
             m_btnWithdraw.onClick.AddListener(__OpenWithdrawPanel);
         }
@@ -365,7 +365,7 @@ namespace proEscapeMasters
             return level;
         }
 
-        void __CoundKey(int key)
+        void __CountKey(int key)
         {
             __RefreshKey(key);
         }
@@ -612,7 +612,7 @@ namespace proEscapeMasters
         protected override void _RemoveAtAll()
         {
             MainManager.Instance.UnregisterUpdate(__Update);
-            UIManager.Instance.UnregisterKeyChange(__CoundKey);
+            UIManager.Instance.UnregisterKeyChange(__CountKey);
             UIManager.Instance.UnregisterMoneyChange(__CountMoney);
         }
         #endregion

@@ -75,7 +75,7 @@ namespace proEscapeMasters
                 RawImage raw = m_myTran.Find("Center/Pit" + i + "/RawImage").GetComponent<RawImage>();
                 GameObject goImg = m_myTran.Find("Center/Pit" + i + "/BaoXiange").gameObject;
                 GameObject goGold = m_myTran.Find("Center/Pit" + i + "/Glod").gameObject;
-                Text txtGlod = m_myTran.Find("Center/Pit" + i + "/Glod/Text").GetComponent<Text>();
+                Text txtGold = m_myTran.Find("Center/Pit" + i + "/Glod/Text").GetComponent<Text>();
                 Animator ani = m_myTran.Find("Center/Pit" + i + "/BOX_Skin").GetComponent<Animator>();
 
                 btn.onClick.AddListener(delegate ()
@@ -86,13 +86,13 @@ namespace proEscapeMasters
                 m_listRaw.Add(raw);
                 m_listGoImg.Add(goImg);
                 m_listGoGold.Add(goGold);
-                m_listGoGoldTxt.Add(txtGlod);
+                m_listGoGoldTxt.Add(txtGold);
                 m_listAnim.Add(ani);
-                __SwitchActivict(raw.gameObject, false);
+                __SwitchActivity(raw.gameObject, false);
             }
 
-			__SwitchActivict(m_btnGetKey.gameObject, false);
-			__SwitchActivict(m_btnNoThank.gameObject, false);
+			__SwitchActivity(m_btnGetKey.gameObject, false);
+			__SwitchActivity(m_btnNoThank.gameObject, false);
 
             __CountClothes();
             __CountTopShow();
@@ -101,14 +101,14 @@ namespace proEscapeMasters
 			// once, so the player spends these keys before any chest is opened.
 			SetKey(3);
 			UIManager.Instance.IncomeExpensesKey(-3);
-            __GlodChange(UIManager.Instance.GetStrGold());
+            __GoldChange(UIManager.Instance.GetStrGold());
         }
 		protected override void _OnDestroy(){
 			base._OnDestroy ();
 
 		}
 
-		private void __GlodChange(string gold){
+		private void __GoldChange(string gold){
 			if (m_txtGold) {
 				m_txtGold.text = gold;
 			}
@@ -123,7 +123,7 @@ namespace proEscapeMasters
             }
             else
             {
-                __SwitchActivict(m_goTop, false);
+                __SwitchActivity(m_goTop, false);
             }
         }
 
@@ -148,8 +148,8 @@ namespace proEscapeMasters
 						// pay coins.
 						if(!m_isGetClothes){ 
 							//没有的话随机一个金币
-							__SwitchActivict(m_listGoImg[index].gameObject,false);
-							__SwitchActivict(m_listRaw[index].gameObject,true);
+							__SwitchActivity(m_listGoImg[index].gameObject,false);
+							__SwitchActivity(m_listRaw[index].gameObject,true);
 							m_listRaw[index].gameObject.SetActive(false);
 							m_listGoGold[index].SetActive(true);
 							int randomGold = __RandomGold();
@@ -162,8 +162,8 @@ namespace proEscapeMasters
 							if(m_RaffleData != null )
 							{
 								m_listGoGold[index].SetActive(false);
-								__SwitchActivict(m_listGoImg[index].gameObject,false);
-								__SwitchActivict(m_listRaw[index].gameObject,true);
+								__SwitchActivity(m_listGoImg[index].gameObject,false);
+								__SwitchActivity(m_listRaw[index].gameObject,true);
 								m_listRaw[index].texture = MainManager.Instance.ResourcesLoadTexture(m_RaffleData.Group + "/" + (m_RaffleData.index + 1));
 								if(m_RaffleData.Group == "Clothes"){//领取的是衣服
 									// A nonzero entry marks the item as owned. Storing the index
@@ -178,8 +178,8 @@ namespace proEscapeMasters
 							}else{
 								// If both groups were fully owned, m_RaffleData stays null and a
 								// placeholder texture is shown without granting anything.
-								__SwitchActivict(m_listGoImg[index].gameObject,false);
-								__SwitchActivict(m_listRaw[index].gameObject,true);
+								__SwitchActivity(m_listGoImg[index].gameObject,false);
+								__SwitchActivity(m_listRaw[index].gameObject,true);
 								m_listRaw[index].texture = MainManager.Instance.ResourcesLoadTexture("Cars/Gold");
 							}
                         }
@@ -221,7 +221,7 @@ namespace proEscapeMasters
 			} else {
 				m_strClothesList = strV.Split (',');
 			}
-			__RandomCloesth(m_strClothesList,"Clothes");
+			__RandomClothes(m_strClothesList,"Clothes");
 		}
 
         private void __GetCars()
@@ -236,10 +236,10 @@ namespace proEscapeMasters
             {
                 m_strCarsList = strV.Split(',');
             }
-            __RandomCloesth(m_strCarsList, "Cars");
+            __RandomClothes(m_strCarsList, "Cars");
         }
 
-        private void __RandomCloesth(string[] m_strings,string group)
+        private void __RandomClothes(string[] m_strings,string group)
         {
             // Only entries that are exactly "0" are eligible, so a malformed saved string makes
             // every slot ineligible.
@@ -280,7 +280,7 @@ namespace proEscapeMasters
 		protected override void _AddEvent(){
 			m_btnGetKey.onClick.AddListener (__GetKey);
 			m_btnNoThank.onClick.AddListener (__GetThank);
-			UIManager.Instance.RegisterMoneyChange (__GlodChange);
+			UIManager.Instance.RegisterMoneyChange (__GoldChange);
 		}
 
 		private void __GetKey(){
@@ -296,8 +296,8 @@ namespace proEscapeMasters
 				if(isReward){
 					Debug.Log("钥匙领取城功");
 					MainManager.Instance.PlayAudio(2);
-					__SwitchActivict(m_btnGetKey.gameObject,false);
-					__SwitchActivict(m_btnNoThank.gameObject,false);
+					__SwitchActivity(m_btnGetKey.gameObject,false);
+					__SwitchActivity(m_btnNoThank.gameObject,false);
 					m_isGetClothes = true;
 					SetKey(3);
 				}
@@ -322,11 +322,11 @@ namespace proEscapeMasters
 				// The ad refill is offered only while fewer than six keys have been used, which
 				// allows at most one refill after the initial three.
 				if(m_intUseKey < 6){
-					__SwitchActivict(m_btnGetKey.gameObject,true);
+					__SwitchActivity(m_btnGetKey.gameObject,true);
                     // The button is shown but greyed out when no ad is loaded.
                     m_btnGetKey.interactable = LyAds.isAdReady(Singleton<Const>.Instance.AdList[7]);
                 }
-				__SwitchActivict(m_btnNoThank.gameObject,true);
+				__SwitchActivity(m_btnNoThank.gameObject,true);
             } 
 			return true;
 		}
@@ -347,7 +347,7 @@ namespace proEscapeMasters
 			}
 		}
 
-		private void __SwitchActivict(GameObject obj,bool bo){
+		private void __SwitchActivity(GameObject obj,bool bo){
 			// SetActive is skipped when the state already matches, and a null object is ignored.
 			if (obj != null && obj.activeSelf != bo) {
 				obj.SetActive (bo);
@@ -385,7 +385,7 @@ namespace proEscapeMasters
             }
         }
         protected override void _RemoveAtAll(){
-			UIManager.Instance.UnregisterMoneyChange (__GlodChange);
+			UIManager.Instance.UnregisterMoneyChange (__GoldChange);
 		}
 
 	}

@@ -63,17 +63,17 @@ namespace proEscapeMasters
 			MainManager.Instance.SetMandatoryCamera (new Vector3 (100, 0, -7.88f));
 			__CountShop ();
             __SaleCount();
-            __GlodChange(UIManager.Instance.GetStrGold());
+            __GoldChange(UIManager.Instance.GetStrGold());
         }
 
-		private void __GlodChange(string gold){
+		private void __GoldChange(string gold){
 			m_txtGold.text = gold;
 			__CheckIsEnough ();
 		}
 
 		protected override void _AddEvent(){
 			m_btnBack.onClick.AddListener(__OnBack);
-			UIManager.Instance.RegisterMoneyChange (__GlodChange);
+			UIManager.Instance.RegisterMoneyChange (__GoldChange);
 		}
 
 		private void __OnBack(){
@@ -84,7 +84,7 @@ namespace proEscapeMasters
 		}
 
 		protected override void _RemoveAtAll(){
-			UIManager.Instance.UnregisterMoneyChange (__GlodChange);
+			UIManager.Instance.UnregisterMoneyChange (__GoldChange);
         }
 
 		protected override void _OnDestroy(){

@@ -42,10 +42,10 @@ namespace proEscapeMasters
             m_goTop = m_myTran.Find("Top").gameObject;
             m_rawShow = m_myTran.Find("Center/RawImage").GetComponent<RawImage>();
             m_goBao = m_myTran.Find("Center/Image").gameObject;
-            __SwitchActivict(m_rawShow.gameObject, false);
+            __SwitchActivity(m_rawShow.gameObject, false);
             __CountClothes();
             __CountTopShow();
-            __GlodChange(UIManager.Instance.GetStrGold());
+            __GoldChange(UIManager.Instance.GetStrGold());
 
             //视频准备
             m_btnOpen.interactable=LyAds.isAdReady(Singleton<Const>.Instance.AdList[8]);
@@ -55,7 +55,7 @@ namespace proEscapeMasters
             m_btnOpen.onClick.AddListener(__OnOpen);
             m_btnThank.onClick.AddListener(__OnNoThank);
             //金币变化
-            UIManager.Instance.RegisterMoneyChange(__GlodChange);
+            UIManager.Instance.RegisterMoneyChange(__GoldChange);
         }
         protected override void _OnDestroy()
         {
@@ -91,10 +91,10 @@ namespace proEscapeMasters
                 {
                     Debug.Log("单个宝箱成功");
                     MainManager.Instance.PlayAudio(2, false);
-                    __SwitchActivict(m_rawShow.gameObject, true);
-                    __SwitchActivict(m_goBao, false);
+                    __SwitchActivity(m_rawShow.gameObject, true);
+                    __SwitchActivity(m_goBao, false);
                     __PickClothes();
-                    __SwitchActivict(m_btnOpen.gameObject, false);
+                    __SwitchActivity(m_btnOpen.gameObject, false);
 
                     if (m_rawShow && m_RaffleData != null)
                     {
@@ -158,7 +158,7 @@ namespace proEscapeMasters
             {
                 // With nothing to win, the preview strip is hidden instead of showing an empty
                 // image.
-                __SwitchActivict(m_goTop, false);
+                __SwitchActivity(m_goTop, false);
             }
         }
         /// <summary>
@@ -166,7 +166,7 @@ namespace proEscapeMasters
         /// </summary>
         /// <param name="obj"></param>
         /// <param name="bo"></param>
-        void __SwitchActivict(GameObject obj, bool bo)
+        void __SwitchActivity(GameObject obj, bool bo)
         {
             if (obj != null && obj.activeSelf != bo)
             {
@@ -212,7 +212,7 @@ namespace proEscapeMasters
                 // The stored string is used as it stands, so its length sets how many slots exist.
                 m_strClothesList = str_clothes.Split(',');
             }
-            __RandomCloesth(m_strClothesList, "Clothes");
+            __RandomClothes(m_strClothesList, "Clothes");
         }
         /// <summary>
         /// 获取车子的判断
@@ -229,14 +229,14 @@ namespace proEscapeMasters
             {
                 m_strCarsList = str_cars.Split(',');
             }
-            __RandomCloesth(m_strCarsList, "Cars");
+            __RandomClothes(m_strCarsList, "Cars");
         }
         /// <summary>
         /// 最后随机的
         /// </summary>
         /// <param name="m_strings"></param>
         /// <param name="group"></param>
-        void __RandomCloesth(string[] m_strings, string group)
+        void __RandomClothes(string[] m_strings, string group)
         {
             List<int> m_intFoundings = new List<int>();
             // Collects indexes of locked ("0") slots; one is picked with equal chance among them.
@@ -314,7 +314,7 @@ namespace proEscapeMasters
             }
         }
         //金币变化
-        void __GlodChange(string gold)
+        void __GoldChange(string gold)
         {
             m_txtGold.text = gold;
         }
@@ -325,7 +325,7 @@ namespace proEscapeMasters
         /// </summary>
         protected override void _RemoveAtAll()
         {
-            UIManager.Instance.UnregisterMoneyChange(__GlodChange);
+            UIManager.Instance.UnregisterMoneyChange(__GoldChange);
         }
     }
 }

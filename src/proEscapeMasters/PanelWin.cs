@@ -61,7 +61,7 @@ namespace proEscapeMasters
             MainManager.Instance.SetMandatoryCamera(new Vector3(100, -1.2f, -16));
             // The base win reward is paid on init, so reopening the panel pays it again.
             UIManager.Instance.IncomeExpensesMoney(100);
-            __GlodChange(UIManager.Instance.GetStrGold());
+            __GoldChange(UIManager.Instance.GetStrGold());
 
             __CheckClothes();
             //效果声
@@ -93,7 +93,7 @@ namespace proEscapeMasters
             m_btnThree.onClick.AddListener(__OnThree);
             m_btnContinue.onClick.AddListener(__OnContinue);
             //金币变化
-            UIManager.Instance.RegisterMoneyChange(__GlodChange);
+            UIManager.Instance.RegisterMoneyChange(__GoldChange);
         }
         void __OnThree()
         {
@@ -154,7 +154,7 @@ namespace proEscapeMasters
         /// 金币数量变化
         /// </summary>
         /// <param name="gold"></param>
-        void __GlodChange(string gold)
+        void __GoldChange(string gold)
         {
             m_txtGold.text = gold;
         }
@@ -163,7 +163,7 @@ namespace proEscapeMasters
         {
             m_objlight.SetActive(true);
             MainManager.Instance.DestroyObj(m_goWin);
-            UIManager.Instance.UnregisterMoneyChange(__GlodChange);
+            UIManager.Instance.UnregisterMoneyChange(__GoldChange);
             MainManager.Instance.StopAudio(19);
         }
 

@@ -27,7 +27,7 @@ namespace proEscapeMasters
         /// <summary>
         /// Returns the live list; it is null before Init and after clearing.
         /// </summary>
-        public List<SavePath> GetPotin()
+        public List<SavePath> GetPoint()
         {
             return listPath;
         }

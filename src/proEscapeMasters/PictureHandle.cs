@@ -12,13 +12,13 @@ public class PictureHandle
 {
     MainMono Com;
     //保存的时候必须存下最后的画面，就是遮罩画面+背景
-    public  Texture2D SavePictrue(int index)
+    public  Texture2D SavePicture(int index)
     {
-        return __SavePictrue(index);
+        return __SavePicture(index);
     }
-    public  Texture2D SaveWinPictrue()
+    public  Texture2D SaveWinPicture()
     {
-       return  __SaveWinPictrue();
+       return  __SaveWinPicture();
     }
     public  void RemoveAtAll()
     {
@@ -32,7 +32,7 @@ public class PictureHandle
     /// Each call allocates a new Texture2D, which is returned to the caller. A 512x512 RGB24 target
     /// reads 786,432 bytes before encoding. RenderTexture.active is left set to rt.
     /// </summary>
-    private Texture2D __SavePictrue(int index)
+    private Texture2D __SavePicture(int index)
     {
         RenderTexture rt=Com.m_renGet;
         // ReadPixels copies from RenderTexture.active, so this must be set first.
@@ -47,9 +47,9 @@ public class PictureHandle
         Debug.Log(string.Format("截屏了一张照片: {0}", filename));
         return png;
     }
-    private Texture2D __SaveWinPictrue()
+    private Texture2D __SaveWinPicture()
     {
-        // Same steps as __SavePictrue. Each call overwrites the single Win file.
+        // Same steps as __SavePicture. Each call overwrites the single Win file.
         RenderTexture rt = Com.m_renWin;
         RenderTexture.active = rt;
         Texture2D png = new Texture2D(rt.width, rt.height, TextureFormat.RGB24, false);

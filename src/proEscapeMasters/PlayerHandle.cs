@@ -148,9 +148,9 @@ namespace proEscapeMasters
         {
             __EnterBomb( play);
         }
-        public void SetScoendPlayer(SinglePlayerHandle play)
+        public void SetSecondPlayer(SinglePlayerHandle play)
         {
-            __SetScoendPlayer(play);
+            __SetSecondPlayer(play);
         }
 
 
@@ -377,7 +377,7 @@ namespace proEscapeMasters
         /// Hands the given character's path index to the second in line when it is within 1.5 units
         /// and able to move.
         /// </summary>
-        private void __SetScoendPlayer(SinglePlayerHandle play)
+        private void __SetSecondPlayer(SinglePlayerHandle play)
         {
             if (m_listPlayer != null && m_listPlayer.Count >= 2)
             {
@@ -452,7 +452,7 @@ namespace proEscapeMasters
                 for (int i = m_listPlayer.Count - 1; i >= 0; i--)
                 {
                     PlayerStatic st = m_listPlayer[i].GetStatic();
-                    int indexPath = m_listPlayer[i].GetPahtIndex();
+                    int indexPath = m_listPlayer[i].GetPathIndex();
                     int indexface = m_listPlayer[i].GetFaceIndex();
                     // Walks from the back so ties on state, path index and face index go to the
                     // earliest list entry, which then gets the camera.
@@ -554,7 +554,7 @@ namespace proEscapeMasters
                 }
                 else if (win == 0 && only == 0)
                 {
-                    MainManager.Instance.ToFalied();
+                    MainManager.Instance.ToFailed();
                 }
             }
         }
@@ -562,16 +562,16 @@ namespace proEscapeMasters
         /// Starts at 0, so an empty list or all negative path indices give index 0, the first path
         /// point.
         /// </summary>
-        int __GetMaxPahtIndex()
+        int __GetMaxPathIndex()
         {
             int index = 0;
             if (m_listPlayer != null && m_listPlayer.Count > 0)
             {
                 for (int i = 0; i < m_listPlayer.Count; i++)
                 {
-                    if (m_listPlayer[i].GetPahtIndex() > index)
+                    if (m_listPlayer[i].GetPathIndex() > index)
                     {
-                        index = m_listPlayer[i].GetPahtIndex();
+                        index = m_listPlayer[i].GetPathIndex();
                     }
                 }
             }
@@ -582,7 +582,7 @@ namespace proEscapeMasters
         {
             if (m_listPlayer != null && m_listPlayer.Count > 0)
             {
-                int index = __GetMaxPahtIndex();
+                int index = __GetMaxPathIndex();
                 // Only the character at index 0 is revived, placed at the furthest path point any
                 // character reached; after CheckFirst that index may hold an inactive character
                 // only when none are active.

@@ -36,16 +36,16 @@ namespace proEscapeMasters
                 m_listPolice = new List<SinglePoliceHandle>();
                 foreach (Transform tran in trans)
                 {
-                    SinglePoliceHandle spice = new SinglePoliceHandle();
-                    spice.Init(tran);
-                    m_listPolice.Add(spice);
+                    SinglePoliceHandle single = new SinglePoliceHandle();
+                    single.Init(tran);
+                    m_listPolice.Add(single);
                 }
                 // Registered only when a root transform was given; RemoveAtAll unregisters the
                 // same delegate, so Init and RemoveAtAll are expected to be paired once per level.
-                MainManager.Instance.RegisterUpdate(__Undate);
+                MainManager.Instance.RegisterUpdate(__Update);
             }
         }
-        private void __Undate()
+        private void __Update()
         {
             if (m_listPolice != null && m_listPolice.Count > 0)
             {
@@ -87,7 +87,7 @@ namespace proEscapeMasters
             // Cleared after every guard has destroyed its object, so later checks and updates see
             // null and do nothing until the next Init.
             m_listPolice = null;
-            MainManager.Instance.UnregisterUpdate(__Undate);
+            MainManager.Instance.UnregisterUpdate(__Update);
         }
         #endregion
     }
@@ -100,7 +100,7 @@ namespace proEscapeMasters
     {
         private Transform m_tran;
         private Transform m_tranPoliceModel;
-        private Animator m_amin;
+        private Animator m_anim;
         private Text txtLog;
         private Slider m_sliLife;
         private SinglePlayerHandle m_PlayTarget;
@@ -199,7 +199,7 @@ namespace proEscapeMasters
             MainManager.Instance.DestroyObj(m_tran.gameObject);
             m_tran = null;
             m_tranPoliceModel = null;
-            m_amin = null;
+            m_anim = null;
             txtLog = null;
             m_sliLife = null;
             m_PlayTarget = null;
@@ -216,7 +216,7 @@ namespace proEscapeMasters
             // The level prefab must contain js_Skin with an Animator and Canvas/Text and
             // Canvas/Slider children, or Init throws.
             m_tranPoliceModel = trans.Find("js_Skin").transform;
-            m_amin = m_tranPoliceModel.GetComponent<Animator>();
+            m_anim = m_tranPoliceModel.GetComponent<Animator>();
             txtLog = trans.Find("Canvas/Text").GetComponent<Text>();
             m_sliLife = trans.Find("Canvas/Slider").GetComponent<Slider>();
             // Life 120 against the player's attack value decides how many hits a guard survives,
@@ -243,10 +243,10 @@ namespace proEscapeMasters
         {
             if (__GetStatic() == PoliceState.fighing)
             {
-                __FighingHnadle();
+                __FighingHandle();
             }
         }
-        private void __FighingHnadle()
+        private void __FighingHandle()
         {
             if (__GetStatic() == PoliceState.fighing && m_PlayTarget != null)
             {
@@ -322,7 +322,7 @@ namespace proEscapeMasters
         }
         private void __SetAnimState(int index)
         {
-            m_amin.Play(m_strAnimName[index]);
+            m_anim.Play(m_strAnimName[index]);
         }
         private bool __AttackPlayer(int life)
         {

@@ -87,9 +87,9 @@ namespace proEscapeMasters
                 m_listWater = new List<SingleWaterHandle>();
                 foreach (Transform tran in trans)
                 {
-                    SingleWaterHandle spice = new SingleWaterHandle();
-                    spice.Init(tran);
-                    m_listWater.Add(spice);
+                    SingleWaterHandle single = new SingleWaterHandle();
+                    single.Init(tran);
+                    m_listWater.Add(single);
                 }
             }
         }

@@ -6,7 +6,7 @@ namespace proEscapeMasters
     public class ScaleData
     {
         public float CubeSize;
-        public float BurshSize;
+        public float BrushSize;
         public float Circle1Range1;
         public float Circle1Range2;
         public float ColliderSize;

@@ -17,7 +17,7 @@ namespace proEscapeMasters
         private string m_StrColorPath;
         private string[] m_strsPath;
         private Color[] m_colsGround;
-        private Color[] m_colsCmaeraBg;
+        private Color[] m_colsCameraBg;
         private Color[] m_colsAmbientSky;
         private Color[] m_colsAmbientEquator;
         private Color[] m_colsAmbientGround;
@@ -88,7 +88,7 @@ namespace proEscapeMasters
             //颜色判定
             m_strsPath = CommonHandle.m_strsPath;
             m_colsGround = CommonHandle.m_colsGround;
-            m_colsCmaeraBg = CommonHandle.m_colsCameraBg;
+            m_colsCameraBg = CommonHandle.m_colsCameraBg;
             m_colsAmbientSky = CommonHandle.m_colsAmbientSky;
             m_colsAmbientEquator = CommonHandle.m_colsAmbientEquator;
             m_colsAmbientGround = CommonHandle.m_colsAmbientGround;
@@ -97,15 +97,15 @@ namespace proEscapeMasters
             // House, TopWall1, TopWall2, Box, SkyBox and Wall.
             m_StrColorPath = m_strsPath[(int)CurSelectColor];
             m_colCurGround = m_colsGround[(int)CurSelectColor];
-            m_colCurCamera = m_colsCmaeraBg[(int)CurSelectColor];
+            m_colCurCamera = m_colsCameraBg[(int)CurSelectColor];
             m_colCurAmbientSky = m_colsAmbientSky[(int)CurSelectColor];
             m_colCurAmbientEquator = m_colsAmbientEquator[(int)CurSelectColor];
             m_colCurAmbientGround = m_colsAmbientGround[(int)CurSelectColor];
 
-            __BackGoundHandle();
+            __BackGroundHandle();
         }
 
-        private void __BackGoundHandle()
+        private void __BackGroundHandle()
         {
             m_tranBackGroup = m_tranFixed.Find("Top/BackGroup");
 

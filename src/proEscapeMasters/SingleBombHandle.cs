@@ -12,7 +12,7 @@ namespace proEscapeMasters
 
         private Transform m_tranModel;
 
-        private bool m_activty;
+        private bool m_activity;
 
         private Collider2D m_collider;
 
@@ -64,12 +64,12 @@ namespace proEscapeMasters
 
         public void SetActivity(bool bo)
         {
-            m_activty = bo;
+            m_activity = bo;
         }
 
         public bool GetActivity()
         {
-            return m_activty;
+            return m_activity;
         }
 
         private void __Take()
@@ -131,7 +131,7 @@ namespace proEscapeMasters
             m_rigid = trans.GetComponent<Rigidbody2D>();
             m_matBomb = m_tranModel.GetComponent<MeshRenderer>().material;
             
-            m_activty = true;
+            m_activity = true;
             
             MainManager.Instance.GroundBrush(__GetPos(), false);
         }

@@ -18,16 +18,16 @@ namespace proEscapeMasters
         private Texture m_texThickness;                     //地面厚度贴图 ScaleOffset  Texture2D
         private Material m_matGround;
         private Material m_matGroundT;
-        private Material m_matBursh;
+        private Material m_matBrush;
         private MeshRenderer m_mashFilter1;
         private MeshRenderer m_mashFilter2;
-        private MeshRenderer m_mashBursh;
+        private MeshRenderer m_meshBrush;
         private RenderTexture m_renderTex;
         private RenderTexture m_renderTexOffset;
         private List<PointData> m_listPoint;
         private Vector2 m_scale;
         private float m_CubeSize;
-        private float m_BurshSize;
+        private float m_BrushSize;
         private float m_Circle1Range1;
         private float m_Circle1Range2;
         private float m_ColliderSize;
@@ -73,13 +73,13 @@ namespace proEscapeMasters
             m_strColorPath = ColorPath;
             m_mashFilter1 = m_tranGround.GetComponent<MeshRenderer>();
             m_mashFilter2 = m_tranGroundT.GetComponent<MeshRenderer>();
-            m_mashBursh = m_tranBrush.GetComponent<MeshRenderer>();
+            m_meshBrush = m_tranBrush.GetComponent<MeshRenderer>();
             m_matGround = m_mashFilter1.material;
             m_matGroundT = m_mashFilter2.material;
-            m_matBursh = m_mashBursh.material;
+            m_matBrush = m_meshBrush.material;
 
             m_CubeSize = _scale.CubeSize;
-            m_BurshSize = _scale.BurshSize;
+            m_BrushSize = _scale.BrushSize;
             m_Circle1Range1 = _scale.Circle1Range1;
             m_Circle1Range2 = _scale.Circle1Range2;
             m_ColliderSize = _scale.ColliderSize;
@@ -102,8 +102,8 @@ namespace proEscapeMasters
             m_matGround.SetTexture("_While", m_renderTex);
             m_matGround.SetTexture("_MainTex", m_texFace);
             m_matGroundT.SetTexture("_MainTex", m_renderTexOffset);
-            m_matBursh.SetFloat("_SizeX", m_BurshSize * m_scale.x);
-            m_matBursh.SetFloat("_SizeY", m_BurshSize * m_scale.y);
+            m_matBrush.SetFloat("_SizeX", m_BrushSize * m_scale.x);
+            m_matBrush.SetFloat("_SizeY", m_BrushSize * m_scale.y);
             // This must run after m_scale is set, because the grid size and the collider scale
             // both depend on it.
             __FirstCreatePoint();
@@ -257,7 +257,7 @@ namespace proEscapeMasters
                     m_listPoint[i].col = _col;
                 }
             }
-            Vector2 scale = m_BurshSize * m_scale;
+            Vector2 scale = m_BrushSize * m_scale;
             if (anim)
             {
                 // The animated stroke draws at 1.7x, then at 1.3x after 0.05 s, then at full size
@@ -280,15 +280,15 @@ namespace proEscapeMasters
             // becomes UV (0.7,0.4).
             var _uv = localCenter + new Vector2(0.5f, 0.5f);
             Vector2 pixelUV = new Vector2(_uv.x / _size, _uv.y / _size);
-            m_matBursh.SetVector("_UV", pixelUV);
-            m_matBursh.SetFloat("_SizeX", scale.x);
-            m_matBursh.SetFloat("_SizeY", scale.y);
+            m_matBrush.SetVector("_UV", pixelUV);
+            m_matBrush.SetFloat("_SizeX", scale.x);
+            m_matBrush.SetFloat("_SizeY", scale.y);
             // Each texture is blitted through a temporary one and copied back, so the brush
             // shader's erase builds up across strokes without reading and writing one target.
             RenderTexture _temp = RenderTexture.GetTemporary(512, 512, 24);
-            Graphics.Blit(m_renderTex, _temp, m_matBursh);
+            Graphics.Blit(m_renderTex, _temp, m_matBrush);
             Graphics.Blit(_temp, m_renderTex);
-            Graphics.Blit(m_renderTexOffset, _temp, m_matBursh);
+            Graphics.Blit(m_renderTexOffset, _temp, m_matBrush);
             Graphics.Blit(_temp, m_renderTexOffset);
             RenderTexture.ReleaseTemporary(_temp);
         }
@@ -314,10 +314,10 @@ namespace proEscapeMasters
             m_texThickness = null;
             m_matGround = null;
             m_matGroundT = null;
-            m_matBursh = null;
+            m_matBrush = null;
             m_mashFilter1 = null;
             m_mashFilter2 = null;
-            m_mashBursh = null;
+            m_meshBrush = null;
             // Both textures came from GetTemporary, so they go back to the pool.
             RenderTexture.ReleaseTemporary(m_renderTex);
             m_renderTex = null;

@@ -166,9 +166,9 @@ namespace proEscapeMasters
         {
             PlH.EnterBomb(play);
         }
-        public void SetScoendPlayer(SinglePlayerHandle play)
+        public void SetSecondPlayer(SinglePlayerHandle play)
         {
-            PlH.SetScoendPlayer(play);
+            PlH.SetSecondPlayer(play);
         }
         #region Private Function.
         private void __Init()
@@ -253,7 +253,7 @@ namespace proEscapeMasters
             SH.SetMap(map, m_ColorGroup);
             // Runs last, after both the path and player handlers have been initialised from the
             // map.
-            PlH.SetTarget(PH.GetPotin());
+            PlH.SetTarget(PH.GetPoint());
         }
         private ColorGroup __CountLevelColor(int level)
         {

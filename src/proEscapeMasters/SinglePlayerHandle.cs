@@ -19,8 +19,8 @@ namespace proEscapeMasters
 
         private SinglePlayerHandle lastPlayer;
 
-        private Animator m_aminPublic;
-        private Animator m_amin;
+        private Animator m_animPublic;
+        private Animator m_anim;
         private Material m_matPlayer;
         private int m_curAnimState;
         private Transform m_tran;
@@ -78,7 +78,7 @@ namespace proEscapeMasters
 
         private int _m_intStandNum;
 
-        private int FaceIdex;
+        private int FaceIndex;
 
         /// <summary>
         /// Every write also calls OnShow. __CheckFaceint raises this by one each 0.3 s sample while
@@ -231,11 +231,6 @@ namespace proEscapeMasters
         }
 
 
-        public int GetPahtIndex()
-        {
-            return m_intPath;
-        }
-
         public void Resurgence()
         {
             __Resurgence();
@@ -278,7 +273,7 @@ namespace proEscapeMasters
 
         public int GetFaceIndex()
         {
-            return FaceIdex;
+            return FaceIndex;
         }
 
         private void __SetTarget(List<SavePath> list, SinglePlayerHandle play)
@@ -313,8 +308,8 @@ namespace proEscapeMasters
                 .transform;
             this.m_col2d = m_tran.GetComponent<CapsuleCollider2D>();
             this.m_colWaterPos = m_tranWaterPos.GetComponent<SphereCollider>();
-            this.m_amin = m_tranPlayModel.GetComponent<Animator>();
-            this.m_aminPublic = m_tran.GetComponent<Animator>();
+            this.m_anim = m_tranPlayModel.GetComponent<Animator>();
+            this.m_animPublic = m_tran.GetComponent<Animator>();
             // Reading .material gives this renderer its own material instance, so the black flash
             // and skin changes affect only this character.
             this.m_matPlayer = tran.Find("Juese/front2").GetComponent<SkinnedMeshRenderer>().material;
@@ -417,7 +412,7 @@ namespace proEscapeMasters
             }
             else if (m_Static == PlayerStatic.fighing)
             {
-                __FighingHnadle();
+                __FighingHandle();
             }
             else if (m_Static == PlayerStatic.wait || m_Static == PlayerStatic.ask)
             {
@@ -450,8 +445,8 @@ namespace proEscapeMasters
         {
             if (Physics2D.Raycast(__GetPlayerPos(), v3RayHeadUp, 1f, ignoreMask) && m_IsFly)
             {
-                m_aminPublic.SetInteger("step", 2);
-                MainManager.Instance.DelayCall(0.01f, () => { m_aminPublic.SetInteger("step", 0); });
+                m_animPublic.SetInteger("step", 2);
+                MainManager.Instance.DelayCall(0.01f, () => { m_animPublic.SetInteger("step", 0); });
             }
 
             Debug.DrawRay(__GetPlayerPos(), v3RayHeadUp, Color.red);
@@ -471,9 +466,9 @@ namespace proEscapeMasters
                     // or from water.
                     if (m_IsFly == false && m_IsSwimming == false)
                     {
-                        m_aminPublic.SetInteger("step", 1);
+                        m_animPublic.SetInteger("step", 1);
                         MainManager.Instance.PlayAudio(28, false);
-                        MainManager.Instance.DelayCall(0.01f, () => { m_aminPublic.SetInteger("step", 0); });
+                        MainManager.Instance.DelayCall(0.01f, () => { m_animPublic.SetInteger("step", 0); });
                     }
 
                     m_IsInGround = true;
@@ -505,7 +500,7 @@ namespace proEscapeMasters
         /// __ThrowAPunchOver switches back to fighing only if nothing else changed the state, which
         /// starts the next punch.
         /// </summary>
-        private void __FighingHnadle()
+        private void __FighingHandle()
         {
             if (m_Static == PlayerStatic.fighing && m_police != null)
             {
@@ -591,7 +586,7 @@ namespace proEscapeMasters
                 Vector3.Distance(play.GetPlayerPos(), __GetPlayerPos()) < 1f)
             {
                 MainManager.Instance.PlayAudio(20, false);
-                __SetPathIndex(play.GetPahtIndex());
+                __SetPathIndex(play.GetPathIndex());
                 __SetStatic(PlayerStatic.normal);
                 if (m_goZZEffect)
                 {
@@ -718,7 +713,7 @@ namespace proEscapeMasters
 
                 if (dis > 0.4f)
                 {
-                    FaceIdex = 101;
+                    FaceIndex = 101;
                     __CheckFace();
                     m_intStandNum = 0;
                 }
@@ -754,18 +749,18 @@ namespace proEscapeMasters
             // the leader, then the current route point.
             if (m_v3DoorPos != Vector3.zero)
             {
-                FaceIdex = 102;
-                __FaceingTarget(m_v3DoorPos);
+                FaceIndex = 102;
+                __FacingTarget(m_v3DoorPos);
             }
             else if (lastPlayer != null)
             {
-                FaceIdex = 103;
-                __FaceingTarget(lastPlayer.GetPlayerPos());
+                FaceIndex = 103;
+                __FacingTarget(lastPlayer.GetPlayerPos());
             }
             else
             {
-                FaceIdex = 104;
-                __FaceingTarget(m_listPath[GetPathIndex()].v2pos);
+                FaceIndex = 104;
+                __FacingTarget(m_listPath[GetPathIndex()].v2pos);
             }
         }
 
@@ -865,7 +860,7 @@ namespace proEscapeMasters
 
         private void __SetAnimState(int index)
         {
-            m_amin.Play(m_strAnimName[index]);
+            m_anim.Play(m_strAnimName[index]);
 
             m_curAnimState = index;
             OnShow();
@@ -1196,7 +1191,7 @@ namespace proEscapeMasters
             __ShowFace(Face.lost);
             MainManager.Instance.DelayCall(0.3f, () => { MainManager.Instance.PlayAudio(5, false); });
             __SetStatic(PlayerStatic.die);
-            MainManager.Instance.SetScoendPlayer(this);
+            MainManager.Instance.SetSecondPlayer(this);
             MainManager.Instance.CheckWin();
             // Forces Sit briefly. The __CountAnim below then replaces it with the die clip.
             __SetAnimState(0);
@@ -1409,7 +1404,7 @@ namespace proEscapeMasters
                 m_riPlayer.velocity = Vector2.zero;
                 m_riPlayer.constraints = RigidbodyConstraints2D.FreezeAll;
                 MainManager.Instance.SetFieldOfView(60f, 0.5f);
-                __FaceingTarget(m_police.GetPos());
+                __FacingTarget(m_police.GetPos());
             }
             else
             {
@@ -1423,7 +1418,7 @@ namespace proEscapeMasters
         /// <summary>
         /// Faces right when the target lies to the right (greater x).
         /// </summary>
-        private void __FaceingTarget(Vector3 target)
+        private void __FacingTarget(Vector3 target)
         {
             float v = (__GetPlayerPos() - target).x;
 
@@ -1465,7 +1460,7 @@ namespace proEscapeMasters
             UIManager.Instance.SwitchWinBtn(true);
             __SetStatic(PlayerStatic.win);
             MainManager.Instance.CheckWin();
-            __FaceingTarget(car.GetPos() + new Vector3(10f, 0, 0));
+            __FacingTarget(car.GetPos() + new Vector3(10f, 0, 0));
             m_riPlayer.velocity = Vector2.zero;
 
             m_sliLife.gameObject.SetActive(false);
@@ -1645,7 +1640,7 @@ namespace proEscapeMasters
             __SetStatic(PlayerStatic.die);
             Com = null;
             lastPlayer = null;
-            m_amin = null;
+            m_anim = null;
             m_matPlayer = null;
             m_col2d = null;
             m_tranWaterPos = null;
