@@ -19,7 +19,7 @@ public class Const : Singleton<Const>
     /// <summary>
     /// 最大获得利润1个月
     /// </summary>
-    public float maxMoney =(float)19.2;
+    public float maxMoney =19.2f;
     
     /// <summary>
     /// Ad position names as listed. A List keeps repeats, so a name can appear several times and

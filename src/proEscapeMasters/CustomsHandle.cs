@@ -376,7 +376,7 @@ namespace proEscapeMasters
 
             // Random.Range with ints excludes the upper bound, so this stores a map from 1 to 100
             // for use once the level passes 100.
-            PlayerPrefs.SetInt("MyMap", Mathf.Min(Random.Range(1, 101)));
+            PlayerPrefs.SetInt("MyMap", Random.Range(1, 101));
 
             // The old level is torn down before the save and reload so that two maps never exist
             // at the same time.

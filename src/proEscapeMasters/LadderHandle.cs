@@ -156,9 +156,9 @@ namespace proEscapeMasters
             // The enum value is used as an index into the ladder colour table, so the enum order
             // must match the order of the table.
             m_colCurGround = m_colsGround[(int)CurSelectColor];
-            foreach (var t in model)
+            foreach (Transform t in model)
             {
-                ((Transform)t).GetComponent<MeshRenderer>().material.SetColor("_Color", m_colCurGround);
+                t.GetComponent<MeshRenderer>().material.SetColor("_Color", m_colCurGround);
             }
         }
 
