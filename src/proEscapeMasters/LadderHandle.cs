@@ -36,9 +36,9 @@ namespace proEscapeMasters
                 m_listLadder = new List<SingleLadderHandle>();
                 foreach (Transform t in trans)
                 {
-                    var handel = new SingleLadderHandle();
-                    handel.Init(t);
-                    m_listLadder.Add(handel);
+                    var handle = new SingleLadderHandle();
+                    handle.Init(t);
+                    m_listLadder.Add(handle);
                 }
                 __SetColor(col);
             }

@@ -7,7 +7,7 @@ namespace proEscapeMasters
     public class LaserHandle
     {
         private MainMono Com;
-        private List<SingleLaserHandle> m_listNail;
+        private List<SingleLaserHandle> m_listLaser;
 
         public void SetCom(MainMono com)
         {
@@ -28,26 +28,26 @@ namespace proEscapeMasters
         {
             if (trans)
             {
-                m_listNail = new List<SingleLaserHandle>();
+                m_listLaser = new List<SingleLaserHandle>();
                 foreach (Transform t in trans)
                 {
-                    var handel = new SingleLaserHandle();
-                    handel.Init(t);
-                    m_listNail.Add(handel);
+                    var handle = new SingleLaserHandle();
+                    handle.Init(t);
+                    m_listLaser.Add(handle);
                 }
             }
         }
 
         private void __RemoveAtAll()
         {
-            if (m_listNail != null && m_listNail.Count > 0)
+            if (m_listLaser != null && m_listLaser.Count > 0)
             {
-                for (int i = 0; i < m_listNail.Count; i++)
+                for (int i = 0; i < m_listLaser.Count; i++)
                 {
-                    m_listNail[i].RemoveAtAll();
+                    m_listLaser[i].RemoveAtAll();
                 }
             }
-            m_listNail = null;
+            m_listLaser = null;
         }
     }
 

@@ -35,9 +35,9 @@ namespace proEscapeMasters
                 m_listNail = new List<SingleNailHandle>();
                 foreach (Transform t in trans)
                 {
-                    var handel = new SingleNailHandle();
-                    handel.Init(t);
-                    m_listNail.Add(handel);
+                    var handle = new SingleNailHandle();
+                    handle.Init(t);
+                    m_listNail.Add(handle);
                 }
             }
         }

@@ -73,9 +73,9 @@ namespace proEscapeMasters
                 m_listPick = new List<SinglePickupHandle>();
                 foreach (Transform t in trans)
                 {
-                    var handel = new SinglePickupHandle();
-                    handel.Init(t);
-                    m_listPick.Add(handel);
+                    var handle = new SinglePickupHandle();
+                    handle.Init(t);
+                    m_listPick.Add(handle);
                 }
             }
         }

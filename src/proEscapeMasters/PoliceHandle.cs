@@ -24,9 +24,9 @@ namespace proEscapeMasters
         {
             __RemoveAtAll();
         }
-        public void CheckPolice(SinglePlayerHandle pos)
+        public void CheckPolice(SinglePlayerHandle play)
         {
-            __CheckPolice(pos);
+            __CheckPolice(play);
         }
         #region Private Function.
         private void __Init(Transform trans)
@@ -324,12 +324,12 @@ namespace proEscapeMasters
         {
             m_anim.Play(m_strAnimName[index]);
         }
-        private bool __AttackPlayer(int life)
+        private bool __AttackPlayer(int attack)
         {
             if (!m_sliLife.gameObject.activeSelf)
                 m_sliLife.gameObject.SetActive(true);
             // Life can go below zero; any value at or under zero counts as death.
-            m_intLife -= life;
+            m_intLife -= attack;
             Show();
             if (m_intLife <= 0)
             {

@@ -141,9 +141,9 @@ namespace proEscapeMasters
         }
 
 
-        public void GetCars(SingleCarHandle bomb)
+        public void GetCars(SingleCarHandle car)
         {
-            __GetCars(bomb);
+            __GetCars(car);
         }
 
 
@@ -283,7 +283,7 @@ namespace proEscapeMasters
         }
 
         /// <summary>
-        /// The order matters here: m_sliLife and m_tranPlayModel must be assigned before __SetList
+        /// The order matters here: m_sliLife and m_tranPlayModel must be assigned before __SetLife
         /// and __CheckFace run at the end.
         /// </summary>
         private void __Init(Transform tran)
@@ -357,7 +357,7 @@ namespace proEscapeMasters
             // The route starts at index 0, and __PlayerMove does not move at index 0. Motion
             // starts only once the index is set to 1 or more, or __CheckNextTarget advances it.
             __SetPathIndex(0);
-            __SetList(m_intLifeMax);
+            __SetLife(m_intLifeMax);
             __CheckFace();
             txtLog.text = "";
         }
@@ -979,25 +979,25 @@ namespace proEscapeMasters
         /// 3 entries it is 33, so a roll of 99 or more falls past every band and returns the first
         /// entry. An empty or null array gives 0 (the Sit clip).
         /// </summary>
-        private int __RandomAndOne(int[] str)
+        private int __RandomAndOne(int[] arr)
         {
-            if (str == null || str.Length == 0)
+            if (arr == null || arr.Length == 0)
             {
                 return 0;
             }
 
             float ran = UnityEngine.Random.Range(0f, 100f);
-            float onePart = 100 / str.Length;
+            float onePart = 100 / arr.Length;
 
-            for (int i = 0; i < str.Length; i++)
+            for (int i = 0; i < arr.Length; i++)
             {
                 if (ran < (i + 1) * onePart)
                 {
-                    return str[i];
+                    return arr[i];
                 }
             }
 
-            return str[0];
+            return arr[0];
         }
 
         /// <summary>
@@ -1155,7 +1155,7 @@ namespace proEscapeMasters
         {
             if (m_tran == play && m_isInvincible == false)
             {
-                __SetList(__GetList() - ack);
+                __SetLife(__GetLife() - ack);
                 if (ack == 100)
                 {
                     m_tranPlayModel.gameObject.SetActive(false);
@@ -1163,7 +1163,7 @@ namespace proEscapeMasters
                         null);
                 }
 
-                if (__GetList() <= 0)
+                if (__GetLife() <= 0)
                 {
                     __GoDie();
                 }
@@ -1216,14 +1216,14 @@ namespace proEscapeMasters
             //角色死亡
         }
 
-        private void __SetList(int life)
+        private void __SetLife(int life)
         {
             m_intLife = life;
             m_sliLife.value = life;
             OnShow();
         }
 
-        private int __GetList()
+        private int __GetLife()
         {
             return m_intLife;
         }
@@ -1565,7 +1565,7 @@ namespace proEscapeMasters
             m_colWaterPos.enabled = true;
             m_isInvincible = true;
             m_tranPlayModel.gameObject.SetActive(true);
-            __SetList(m_intLifeMax);
+            __SetLife(m_intLifeMax);
             m_riPlayer.constraints = RigidbodyConstraints2D.FreezeRotation;
             SetStatic(PlayerStatic.normal);
             MainManager.Instance.GroundBrush(__GetPlayerPos(),false);
