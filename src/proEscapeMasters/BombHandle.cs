@@ -28,9 +28,9 @@ namespace proEscapeMasters
         }
 
 
-        public void CheckBomb(SinglePlayerHandle pos)
+        public void CheckBomb(SinglePlayerHandle play)
         {
-            __CheckBomb(pos);
+            __CheckBomb(play);
         }
 
         private void __Init(Transform trans)

@@ -43,9 +43,9 @@ namespace proEscapeMasters
                 m_listFan = new List<SingleFanHandle>();
                 foreach (Transform fan in trans)
                 {
-                    SingleFanHandle newDoor = new SingleFanHandle();
-                    newDoor.Init(fan);
-                    m_listFan.Add(newDoor);
+                    SingleFanHandle newFan = new SingleFanHandle();
+                    newFan.Init(fan);
+                    m_listFan.Add(newFan);
                 }
             }
         }

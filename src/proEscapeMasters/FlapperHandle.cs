@@ -34,11 +34,11 @@ namespace proEscapeMasters
             if (trans)
             {
                 m_listFlapper = new List<SingleFlapperHandle>();
-                foreach (Transform fan in trans)
+                foreach (Transform flapper in trans)
                 {
-                    SingleFlapperHandle newDoor = new SingleFlapperHandle();
-                    newDoor.Init(fan);
-                    m_listFlapper.Add(newDoor);
+                    SingleFlapperHandle newFlapper = new SingleFlapperHandle();
+                    newFlapper.Init(flapper);
+                    m_listFlapper.Add(newFlapper);
                 }
 
                 // Only a found root registers for updates; clearing always unregisters.

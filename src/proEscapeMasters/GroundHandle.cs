@@ -18,8 +18,8 @@ namespace proEscapeMasters
         private ColorGroup CurSelectColor;
         private string m_StrColorPath;
         private string[] m_strsPath;
-        private Color[] m_colSend;
-        private Color m_colCurSend;
+        private Color[] m_colSand;
+        private Color m_colCurSand;
         private Color[] m_colsThickness;
         private Color m_colCurThickness;
 
@@ -53,7 +53,7 @@ namespace proEscapeMasters
             m_scaleData.Circle1Range1 = 0.15f;
             m_scaleData.Circle1Range2 = 0.165f;
             m_scaleData.ColliderSize = 0.012f;
-            SandObj = Resources.Load("Ground/Sand") as Object;
+            SandObj = Resources.Load("Ground/Sand");
 
             SelectColor = col;
             CurSelectColor = SelectColor.Color;
@@ -61,8 +61,8 @@ namespace proEscapeMasters
             m_StrColorPath = m_strsPath[(int)CurSelectColor];
             // Sand and border colours are indexed by the same palette enum as SelectColorHandle,
             // so the tables must match in length.
-            m_colSend = CommonHandle.m_colsSaBg;
-            m_colCurSend = m_colSend[(int)CurSelectColor];
+            m_colSand = CommonHandle.m_colsSaBg;
+            m_colCurSand = m_colSand[(int)CurSelectColor];
             m_colsThickness = CommonHandle.m_colsThickness;
             m_colCurThickness = m_colsThickness[(int)CurSelectColor];
 
@@ -83,9 +83,9 @@ namespace proEscapeMasters
             {
                 foreach (Transform single in m_tranGroup)
                 {
-                    SingleFloorHandle newFlow = new SingleFloorHandle();
-                    newFlow.Activate(single, Com.m_texOffset, m_scaleData, m_StrColorPath);
-                    m_list.Add(newFlow);
+                    SingleFloorHandle newFloor = new SingleFloorHandle();
+                    newFloor.Activate(single, Com.m_texOffset, m_scaleData, m_StrColorPath);
+                    m_list.Add(newFloor);
                 }
             }
         }
@@ -135,7 +135,7 @@ namespace proEscapeMasters
                 GameObject sand = Object.Instantiate(SandObj, randPos, Quaternion.Euler(rota), Com.m_tranEffectGroup) as GameObject;
                 // The sand prefab needs a "DJ_FANGKUAI" child with a MeshRenderer; its own
                 // material copy takes the sand colour.
-                sand.transform.Find("DJ_FANGKUAI").GetComponent<MeshRenderer>().material.SetColor("_Color", m_colCurSend);
+                sand.transform.Find("DJ_FANGKUAI").GetComponent<MeshRenderer>().material.SetColor("_Color", m_colCurSand);
             }
         }
 

@@ -24,9 +24,9 @@ namespace proEscapeMasters
             __RemoveAtAll();
         }
 
-        public void TakeLadder(SinglePlayerHandle pos)
+        public void TakeLadder(SinglePlayerHandle play)
         {
-            __TakeLadder(pos);
+            __TakeLadder(play);
         }
         
         private void __Init(Transform trans,SelectColorGroup col)

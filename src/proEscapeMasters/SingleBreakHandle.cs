@@ -21,8 +21,8 @@ namespace proEscapeMasters
         private Color m_colCurGround;
         private ColorGroup CurSelectColor;
 
-        private Color[] m_colSend;
-        private Color m_colCurSend;
+        private Color[] m_colSand;
+        private Color m_colCurSand;
 
         public void Init(Transform tran, SelectColorGroup col)
         {
@@ -149,8 +149,8 @@ namespace proEscapeMasters
             // palette needs one entry per ColorGroup value.
             m_colCurGround = m_colsGround[(int)CurSelectColor];
 
-            m_colSend = CommonHandle.m_colsSaBg;
-            m_colCurSend = m_colSend[(int)CurSelectColor];
+            m_colSand = CommonHandle.m_colsSaBg;
+            m_colCurSand = m_colSand[(int)CurSelectColor];
 
 
             for (int i = 0; i < list.Count; i++)
@@ -167,7 +167,7 @@ namespace proEscapeMasters
             Vector3 v3 = pos + new Vector3(Random.Range(-3.0f, 3.0f), Random.Range(-0.3f, 0.3f), 0);
 
             var obj = Object.Instantiate(SandObj, v3, Quaternion.Euler(Vector3.zero)) as GameObject;
-            obj.transform.Find("DJ_FANGKUAI").GetComponent<MeshRenderer>().material.SetColor("_Color", m_colCurSend);
+            obj.transform.Find("DJ_FANGKUAI").GetComponent<MeshRenderer>().material.SetColor("_Color", m_colCurSand);
         }
 
         private float  __GetRange()
