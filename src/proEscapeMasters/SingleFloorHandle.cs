@@ -19,8 +19,8 @@ namespace proEscapeMasters
         private Material m_matGround;
         private Material m_matGroundT;
         private Material m_matBrush;
-        private MeshRenderer m_mashFilter1;
-        private MeshRenderer m_mashFilter2;
+        private MeshRenderer m_meshGround;
+        private MeshRenderer m_meshGroundT;
         private MeshRenderer m_meshBrush;
         private RenderTexture m_renderTex;
         private RenderTexture m_renderTexOffset;
@@ -71,11 +71,11 @@ namespace proEscapeMasters
             m_tranBrush = m_tranGround.Find("GroundBrush");
             m_texThickness = _texOffset;
             m_strColorPath = ColorPath;
-            m_mashFilter1 = m_tranGround.GetComponent<MeshRenderer>();
-            m_mashFilter2 = m_tranGroundT.GetComponent<MeshRenderer>();
+            m_meshGround = m_tranGround.GetComponent<MeshRenderer>();
+            m_meshGroundT = m_tranGroundT.GetComponent<MeshRenderer>();
             m_meshBrush = m_tranBrush.GetComponent<MeshRenderer>();
-            m_matGround = m_mashFilter1.material;
-            m_matGroundT = m_mashFilter2.material;
+            m_matGround = m_meshGround.material;
+            m_matGroundT = m_meshGroundT.material;
             m_matBrush = m_meshBrush.material;
 
             m_CubeSize = _scale.CubeSize;
@@ -113,18 +113,18 @@ namespace proEscapeMasters
         {
             if (m_tranGround != null)
             {
-                var pos = m_tranGround.localScale.y;
+                var height = m_tranGround.localScale.y;
                 // Texture choice goes by height: 5 and up uses Ground1, 3.5 up to 5 uses Ground2,
                 // 2 up to 3.5 uses Ground3, and anything lower uses Ground4.
-                if (pos >= 5)
+                if (height >= 5)
                 {
                     m_texFace = MainManager.Instance.ResourcesLoadTexture(m_strColorPath + "Ground1");
                 }
-                else if (pos >= 3.5f && pos < 5)
+                else if (height >= 3.5f && height < 5)
                 {
                     m_texFace = MainManager.Instance.ResourcesLoadTexture(m_strColorPath + "Ground2");
                 }
-                else if (pos >= 2f && pos < 3.5f)
+                else if (height >= 2f && height < 3.5f)
                 {
                     m_texFace = MainManager.Instance.ResourcesLoadTexture(m_strColorPath + "Ground3");
                 }
@@ -275,12 +275,10 @@ namespace proEscapeMasters
 
         private void __DrawMap(Vector2 localCenter, Vector2 scale)
         {
-            var _size = 1;
             // Local -0.5..0.5 is shifted to UV 0..1. For example, a local point of (0.2,-0.1)
             // becomes UV (0.7,0.4).
             var _uv = localCenter + new Vector2(0.5f, 0.5f);
-            Vector2 pixelUV = new Vector2(_uv.x / _size, _uv.y / _size);
-            m_matBrush.SetVector("_UV", pixelUV);
+            m_matBrush.SetVector("_UV", _uv);
             m_matBrush.SetFloat("_SizeX", scale.x);
             m_matBrush.SetFloat("_SizeY", scale.y);
             // Each texture is blitted through a temporary one and copied back, so the brush
@@ -315,8 +313,8 @@ namespace proEscapeMasters
             m_matGround = null;
             m_matGroundT = null;
             m_matBrush = null;
-            m_mashFilter1 = null;
-            m_mashFilter2 = null;
+            m_meshGround = null;
+            m_meshGroundT = null;
             m_meshBrush = null;
             // Both textures came from GetTemporary, so they go back to the pool.
             RenderTexture.ReleaseTemporary(m_renderTex);
