@@ -12,7 +12,7 @@ namespace proEscapeMasters
 public class DelayHandle
 {
     private List<strDelay> m_list;
-    private List<strDelay> m_listDelete;//需颖要移除的
+    private List<strDelay> m_listDelete;//需要移除的
     #region 对外函数
     public DelayHandle()
     {

@@ -120,9 +120,9 @@ namespace proEscapeMasters {
         }
 
 
-        public void InvokeKeyChange(int str) {
+        public void InvokeKeyChange(int key) {
             if (m_MyKeyChangeEvent != null)
-                m_MyKeyChangeEvent(str);
+                m_MyKeyChangeEvent(key);
         }
         #endregion
         #region 红钥匙
@@ -136,22 +136,22 @@ namespace proEscapeMasters {
         }
 
 
-        public void InvokeCrownChange(int str) {
+        public void InvokeCrownChange(int crown) {
             if (m_MyCrownChangeEvent != null)
-                m_MyCrownChangeEvent(str);
+                m_MyCrownChangeEvent(crown);
         }
         #endregion
         public int GetKey() {
             return GH.GetKey();
         }
-        public bool IncomeExpensesKey(int money) {
-            return GH.IncomeExpensesKey(money);
+        public bool IncomeExpensesKey(int key) {
+            return GH.IncomeExpensesKey(key);
         }
         public int GetCrown() {
             return GH.GetCrown();
         }
-        public bool IncomeExpensesCrown(int money) {
-            return GH.IncomeExpensesCrown(money);
+        public bool IncomeExpensesCrown(int crown) {
+            return GH.IncomeExpensesCrown(crown);
         }
         public void SaveMoneyData() {
             GH.SaveMoneyData();
@@ -324,7 +324,7 @@ namespace proEscapeMasters {
             else
                 Debug.Log("UIManager __UnregisterKeyChange m_dicKeyChange is null or has Key");
         }
-        private delegate void MyKeyChange(int str);
+        private delegate void MyKeyChange(int key);
         private event MyKeyChange m_MyKeyChangeEvent;
         /// <summary>
         /// 注册接口
@@ -350,7 +350,7 @@ namespace proEscapeMasters {
             else
                 Debug.Log("UIManager __UnregisterCrownChange m_dicCrownChange is null or has Key");
         }
-        private delegate void MyCrownChange(int str);
+        private delegate void MyCrownChange(int crown);
         private event MyCrownChange m_MyCrownChangeEvent;
         /// <summary>
         /// Runs before every panel opens: it turns mouse drawing off (HidePanel turns it back on),
