@@ -219,9 +219,9 @@ namespace proEscapeMasters
         void __GetAdvertising()
         {
             Debug.Log( "点击取车" );
-            OpenAdResultCallback resultCallback = delegate ( bool isSucces )
+            OpenAdResultCallback resultCallback = delegate ( bool isSuccess )
             {
-                if ( !isSucces )
+                if ( !isSuccess )
                 {
                     LyGames.showToast( "暂无视频广告，请稍后再试" );
                 }

@@ -97,9 +97,9 @@ namespace proEscapeMasters
         void __GetAdvertising()
         {
             Debug.Log( "点击取衣服" );
-            OpenAdResultCallback resultCallback = delegate ( bool isSucces )
+            OpenAdResultCallback resultCallback = delegate ( bool isSuccess )
             {
-                if ( !isSucces )
+                if ( !isSuccess )
                 {
                     LyGames.showToast( "暂无视频广告，请稍后再试" );
                 }

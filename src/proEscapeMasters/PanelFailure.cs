@@ -62,9 +62,9 @@ namespace proEscapeMasters
         void __OnResurgence()
         {
             Debug.Log( "点击复活" );
-            OpenAdResultCallback resultCallback = delegate ( bool isSucces )
+            OpenAdResultCallback resultCallback = delegate ( bool isSuccess )
             {
-                if ( !isSucces )
+                if ( !isSuccess )
                 {
                     LyGames.showToast( "暂无视频广告，请稍后再试" );
                 }

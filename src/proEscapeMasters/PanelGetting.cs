@@ -55,11 +55,11 @@ namespace proEscapeMasters
                 m_rawImage.texture = MainManager.Instance.ResourcesLoadTexture( str );
             }
         }
-        void __SetRaw( Texture text )
+        void __SetRaw( Texture tex )
         {
             if ( m_rawImage != null )
             {
-                m_rawImage.texture = text;
+                m_rawImage.texture = tex;
             }
         }
         void __OnIKnow()

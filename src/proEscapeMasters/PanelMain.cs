@@ -21,7 +21,7 @@ namespace proEscapeMasters
         GameObject m_goFace;
 
         SinglePlayerHandle m_player;
-        bool m_flShow = false;
+        bool m_isShow = false;
 
         RawImage m_rawExpression;
         Text m_txtLevel;
@@ -50,9 +50,9 @@ namespace proEscapeMasters
             __GoInit();
         }
 
-        public void SetExpression(SinglePlayerHandle pos, Face type)
+        public void SetExpression(SinglePlayerHandle play, Face type)
         {
-            __SetExpression(pos, type);
+            __SetExpression(play, type);
         }
 
         public bool GetStartStatic()
@@ -423,7 +423,7 @@ namespace proEscapeMasters
         void __SetExpression(SinglePlayerHandle play, Face type)
         {
             m_goFace.gameObject.SetActive(true);
-            m_flShow = true;
+            m_isShow = true;
             m_rawExpression.texture = __GetFaceImage(type);
             m_player = play;
             m_goFace.transform.localPosition = __WorldToScene(play.GetPlayerPos());
@@ -442,7 +442,7 @@ namespace proEscapeMasters
                 {
                     m_goFace.gameObject.SetActive(false);
                 }
-                m_flShow = false;
+                m_isShow = false;
             });
         }
 
@@ -450,7 +450,7 @@ namespace proEscapeMasters
         {
             // While the player is on a ladder, the face keeps its last position instead of
             // following the player.
-            if (m_flShow && m_goFace && m_player.GetStatic() != PlayerStatic.ladder)
+            if (m_isShow && m_goFace && m_player.GetStatic() != PlayerStatic.ladder)
             {
                 m_goFace.transform.localPosition = __WorldToScene(m_player.GetPlayerPos());
             }
@@ -537,10 +537,10 @@ namespace proEscapeMasters
             // Every player is set to die before ToWin, and then the camera is forced onto the car.
             MainManager.Instance.SetAllPlayerState(PlayerStatic.die);
             MainManager.Instance.ToWin(true);
-            Vector3 dir = MainManager.Instance.GetCarPos();
+            Vector3 pos = MainManager.Instance.GetCarPos();
             // The z value of -10 keeps the camera in front of the car's plane.
-            dir.z = -10;
-            MainManager.Instance.SetMandatoryCamera(dir);
+            pos.z = -10;
+            MainManager.Instance.SetMandatoryCamera(pos);
         }
 
         /// <summary>

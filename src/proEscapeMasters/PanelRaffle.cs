@@ -284,8 +284,8 @@ namespace proEscapeMasters
 		}
 
 		private void __GetKey(){
-			OpenAdResultCallback openCallback = (bool isSucces) => {
-				if (!isSucces)
+			OpenAdResultCallback openCallback = (bool isSuccess) => {
+				if (!isSuccess)
 				{
 					LyGames.showToast("暂无视频广告，请稍后再试");
 					return;

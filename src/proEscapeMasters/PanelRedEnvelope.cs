@@ -68,9 +68,9 @@ namespace proEscapeMasters{
 
         private void _OpenRedEnvelope()
         {
-            OpenAdResultCallback onResultCallback = (bool isSucces) =>
+            OpenAdResultCallback onResultCallback = (bool isSuccess) =>
             {
-                if (!isSucces)
+                if (!isSuccess)
                 {
                     LyGames.showToast("暂无视频广告，请稍后再试");
                 };

@@ -119,8 +119,8 @@ namespace proEscapeMasters
         private void __OnFree(ShopGrid data){
 			if (data != null) {
 				Debug.Log("点击商店免费");
-				OpenAdResultCallback openCallback = (bool isSucces) => {
-					if (!isSucces)
+				OpenAdResultCallback openCallback = (bool isSuccess) => {
+					if (!isSuccess)
 					{
 						LyGames.showToast("暂无视频广告，请稍后再试");
 						return;

@@ -77,10 +77,10 @@ namespace proEscapeMasters
             Debug.Log("点击单个宝箱");
             // A failed ad load only shows a toast; nothing is granted and the open button stays
             // visible.
-            OpenAdResultCallback openAdResultCallback = delegate (bool isSucces)
+            OpenAdResultCallback openAdResultCallback = delegate (bool isSuccess)
             {
                 //加载回调
-                if (!isSucces)
+                if (!isSuccess)
                     LyGames.showToast("暂无视频广告，请稍后再试");
             };
             // The reward is granted only when the ad closes with isReward true; closing early

@@ -99,10 +99,10 @@ namespace proEscapeMasters
         {
             if (m_togThree.isOn)
             {
-                OpenAdResultCallback openAdResultCallback = delegate (bool isSucces)
+                OpenAdResultCallback openAdResultCallback = delegate (bool isSuccess)
                 {
                     //加载回调
-                    if (!isSucces)
+                    if (!isSuccess)
                         LyGames.showToast("暂无视频广告，请稍后再试");
                 };
                 OnAdCloseCallback onAdCloseCallback = delegate (bool isReward)
@@ -234,12 +234,12 @@ namespace proEscapeMasters
                 m_intCurClothesIndex = PlayerPrefs.GetInt("ClothesCur") + 1;
                 // Name is built as "Role_0" + index, e.g. saved 2 gives "Role_03_map"; an index of
                 // 10 or more would give "Role_010".
-                Texture text = MainManager.Instance.ResourcesLoadTexture("ClothesSkin/Role_0" + m_intCurClothesIndex + "_map");
+                Texture tex = MainManager.Instance.ResourcesLoadTexture("ClothesSkin/Role_0" + m_intCurClothesIndex + "_map");
                 for (int i = 0; i < m_matPlayer.Count; i++)
                 {
                     if (m_matPlayer[i] != null)
                     {
-                        m_matPlayer[i].SetTexture("_MainTex", text);
+                        m_matPlayer[i].SetTexture("_MainTex", tex);
                     }
                 }
             }
