@@ -15,7 +15,7 @@ namespace proEscapeMasters
 		private Button m_btnBack;
 
 		private List<ShopGrid> m_listData;
-		private GameObject m_goStop;
+		private GameObject m_goShop;
 
 
 		private List<int> m_listCanSale;//目前可售
@@ -59,7 +59,7 @@ namespace proEscapeMasters
 
 			// The shop backdrop is placed at x=100 and the camera moves there; __OnBack destroys
 			// it again.
-			m_goStop = MainManager.Instance.ResourcesLoad ("PanelBg/Shop", new Vector3 (100,0,0), Quaternion.identity, null);
+			m_goShop = MainManager.Instance.ResourcesLoad ("PanelBg/Shop", new Vector3 (100,0,0), Quaternion.identity, null);
 			MainManager.Instance.SetMandatoryCamera (new Vector3 (100, 0, -7.88f));
 			__CountShop ();
             __SaleCount();
@@ -78,7 +78,7 @@ namespace proEscapeMasters
 
 		private void __OnBack(){
 			UIManager.Instance.HidePanel<PanelShop>();
-            MainManager.Instance.DestroyObj(m_goStop);
+            MainManager.Instance.DestroyObj(m_goShop);
             MainManager.Instance.EnterNext();
             MainManager.Instance.PlayAudio(2);
 		}

@@ -34,7 +34,7 @@ namespace proEscapeMasters
             closeBtn = m_myGo.transform.Find("bg/tipUI/closeBtn").GetComponent<Button>();
             nowCount = m_myGo.transform.Find("bg/tip2/countTxt").GetComponent<Text>();
             nowCountTip = m_myGo.transform.Find("bg/tip2/countTxtTip").GetComponent<Text>();
-            jiluTip = m_myGo.transform.Find("bg/tipUI").GetComponent<Transform>();
+            jiluTip = m_myGo.transform.Find("bg/tipUI");
             for (int i = 1; i < 5; i++)
             {
                 Debug.Log("bg/btns/moneyBtn"+i);
