@@ -330,9 +330,9 @@ namespace proEscapeMasters
             //内部关卡逻辑
             m_intCurLevel = __GetCurLevel();
             //获取地图信息
-            Transform m_tranMap = __CountMap();
+            Transform tranMap = __CountMap();
 
-            SLH.EnterGame(m_intCurLevel, m_tranMap);
+            SLH.EnterGame(m_intCurLevel, tranMap);
 
             // Resets the camera field of view to 74 for the new level; the argument order is
             // MainManager's.
@@ -354,16 +354,16 @@ namespace proEscapeMasters
         /// </summary>
         private Transform __CountMap()
         {
-            int m_intMap = m_intCurLevel;
+            int intMap = m_intCurLevel;
 
-            if(m_intMap > 100)
+            if(intMap > 100)
             {
                 // Max(1, ...) covers a missing key, which reads as 0, so that "Map/Map0" is never
                 // requested.
-                m_intMap = Mathf.Max(1, PlayerPrefs.GetInt("MyMap"));
+                intMap = Mathf.Max(1, PlayerPrefs.GetInt("MyMap"));
             }
 
-            var obj = MainManager.Instance.ResourcesLoad("Map/Map" + m_intMap);
+            var obj = MainManager.Instance.ResourcesLoad("Map/Map" + intMap);
 
             return obj.transform;
         }

@@ -239,15 +239,15 @@ namespace proEscapeMasters
             __RandomClothes(m_strCarsList, "Cars");
         }
 
-        private void __RandomClothes(string[] m_strings,string group)
+        private void __RandomClothes(string[] strings,string group)
         {
             // Only entries that are exactly "0" are eligible, so a malformed saved string makes
             // every slot ineligible.
             List<int> saleList = new List<int>();
 
-            for (int i = 0; i < m_strings.Length; i++)
+            for (int i = 0; i < strings.Length; i++)
             {
-                if (m_strings[i] == "0")
+                if (strings[i] == "0")
                 {
                     saleList.Add(i);
                 }

@@ -181,11 +181,11 @@ namespace proEscapeMasters
         {
             // Range(int, int) returns 0..99, so values 51..99 pick clothes (49%) and 0..50 pick
             // cars (51%).
-            float m_random = Random.Range(0, 100);
+            float random = Random.Range(0, 100);
             // Allows exactly one fallback to the other group when the first group has no locked
             // slot.
             m_isCheckAgain = true;
-            if (m_random > 50)
+            if (random > 50)
             {
                 __GetClothes();
             }
@@ -234,23 +234,23 @@ namespace proEscapeMasters
         /// <summary>
         /// 最后随机的
         /// </summary>
-        /// <param name="m_strings"></param>
+        /// <param name="strings"></param>
         /// <param name="group"></param>
-        void __RandomClothes(string[] m_strings, string group)
+        void __RandomClothes(string[] strings, string group)
         {
-            List<int> m_intFoundings = new List<int>();
+            List<int> saleList = new List<int>();
             // Collects indexes of locked ("0") slots; one is picked with equal chance among them.
-            for (int i = 0; i < m_strings.Length; i++)
+            for (int i = 0; i < strings.Length; i++)
             {
-                if (m_strings[i] == "0")
+                if (strings[i] == "0")
                 {
-                    m_intFoundings.Add(i);
+                    saleList.Add(i);
                 }
             }
-            if (m_intFoundings.Count > 0)
+            if (saleList.Count > 0)
             {
                 // The int overload excludes the max, so the pick always stays within the list.
-                int pickIndex = m_intFoundings[Random.Range(0, m_intFoundings.Count)];
+                int pickIndex = saleList[Random.Range(0, saleList.Count)];
                 m_RaffleData = new RaffleData();
                 m_RaffleData.Group = group;
                 m_RaffleData.index = pickIndex;

@@ -27,10 +27,10 @@ namespace proEscapeMasters
         /// <summary>
         /// 初始化
         /// </summary>
-        /// <param name="m_tranCrH"></param>
-        public void Init(Transform m_tranCrH)
+        /// <param name="tran"></param>
+        public void Init(Transform tran)
         {
-            __Init(m_tranCrH);
+            __Init(tran);
         }
 
         public void RemoveAtAll()
@@ -71,9 +71,9 @@ namespace proEscapeMasters
             return m_tranCar.position;
         }
 
-        private void __Init(Transform m_tranCrH)
+        private void __Init(Transform tran)
         {
-            m_tranCar = m_tranCrH.Find("Car1");
+            m_tranCar = tran.Find("Car1");
             __ReadCar();
         }
         /// <summary>

@@ -232,11 +232,11 @@ namespace proEscapeMasters
                 Vector2 dis = m_listPoint[i].pos - localCenter;
                 dis.x *= m_scale.x;
                 dis.y *= m_scale.y;
-                float m_distance = Vector2.Distance(dis, Vector2.zero);
+                float distance = Vector2.Distance(dis, Vector2.zero);
                 // Inside Range1, a point dies and its collider is removed. In the ring from Range1
                 // to Range2, a point that is still waiting gets a collider, which traces the dug
                 // edge. Dead points never come back.
-                if (m_distance < m_Circle1Range1 && m_listPoint[i].sta != pointStatic.die)
+                if (distance < m_Circle1Range1 && m_listPoint[i].sta != pointStatic.die)
                 {
                     m_listPoint[i].sta = pointStatic.die;
                     if (m_listPoint[i].col != null)
@@ -244,7 +244,7 @@ namespace proEscapeMasters
                         GameObject.Destroy(m_listPoint[i].col);
                     }
                 }
-                else if (m_distance >= m_Circle1Range1 && m_distance < m_Circle1Range2 && m_listPoint[i].sta == pointStatic.wait)
+                else if (distance >= m_Circle1Range1 && distance < m_Circle1Range2 && m_listPoint[i].sta == pointStatic.wait)
                 {
                     m_listPoint[i].sta = pointStatic.collid;
                     GameObject _gameObject = Resources.Load("Ground/FloorCollider") as GameObject;
